@@ -1,0 +1,9 @@
+namespace GARTATRO.BLL
+{
+    public class LsUpDate
+    {
+        public LsUpDate()
+        {
+        }
+    }
+}

@@ -1,5 +1,5 @@
-using GARTATRO.Model;
-using GARTATRO.DAL_SQL;
+using LS.Model;
+using LS.DAL_SQL;
 namespace GARTATRO.BLL
 { 
     /// <summary>
@@ -10,14 +10,14 @@ namespace GARTATRO.BLL
         /// <summary>
         /// These result holders are instance fields, so each insCode call overwrites them.
         /// </summary>
-        datasetinfo dsinfo = new datasetinfo();
-        transitinfo trinfo = new transitinfo();
+        DataSetInfo dsinfo = new DataSetInfo();
+        TransitInfo trinfo = new TransitInfo();
         lscodeDAO lscodeDAO = new lscodeDAO();
         /// <summary>
         /// Access to all the system code table
         /// </summary>
         /// <returns></returns>
-        public datasetinfo SelectCode()
+        public DataSetInfo SelectCode()
         {
             return lscodeDAO.SelectCode();
         }
@@ -25,7 +25,7 @@ namespace GARTATRO.BLL
         /// Access to the specified type of code table
         /// </summary>
         /// <returns></returns>
-        public datasetinfo SelectCode(string codetype)
+        public DataSetInfo SelectCode(string codetype)
         {
             return lscodeDAO.SelectCode(codetype);
         }
@@ -34,19 +34,19 @@ namespace GARTATRO.BLL
         /// Do system code modifications were added operation
         /// </summary>
         /// <returns></returns>
-        public transitinfo insCode(string codetype, int codewidth, int fontsize, int space, int codeorder)
+        public TransitInfo insCode(string codetype, int codewidth, int fontsize, int space, int codeorder)
         {
             // Saving is an upsert: the type is looked up first, so an existing setting is updated
             // and a missing one added.
             dsinfo = lscodeDAO.SelectCode(codetype);
             // A failed lookup hands its error back in the result, and nothing is written.
-            if (dsinfo.strException != null)
+            if (dsinfo.StrException != null)
             {
-                trinfo.strException = dsinfo.strException;
+                trinfo.StrException = dsinfo.StrException;
                 return trinfo;
             }
             // One or more matching rows means update; zero rows means insert.
-            if (dsinfo.ds.Tables[0].Rows.Count > 0)
+            if (dsinfo.Ds.Tables[0].Rows.Count > 0)
             {
                 trinfo = lscodeDAO.upCode(codetype, codewidth, fontsize, space, codeorder);
             }
@@ -61,7 +61,7 @@ namespace GARTATRO.BLL
         /// </summary>
         /// <param name="codetype"></param>
         /// <returns></returns>
-        public transitinfo delCode(string codetype)
+        public TransitInfo delCode(string codetype)
         {
             return lscodeDAO.delCode(codetype);
         }

@@ -143,7 +143,7 @@ namespace GARTATRO.BLL
                         {//先判断是否存在要查询的路径，然后在配合file.length属性判断该目录下是否存在文件
                             for (int i = 0; i < files.Length; i++)
                             {
-                                File.Delete(Path + "\\" + files[i].ToString());
+                                File.Delete(files[i].FullName);
                             }
                         }
                     }
@@ -293,7 +293,7 @@ namespace GARTATRO.BLL
         /// <returns></returns>
         public TransitInfo AddField(string TableName, string FieldName, string FieldType, string DefaultValue)
         {
-            if (PublicDAO.ExistProject(TableName, FieldName))
+            if (!PublicDAO.ExistProject(TableName, FieldName))
             {
                 trinfo = PublicDAO.InsField(TableName, FieldName + " " + FieldType);
                 if (trinfo.StrException != null)

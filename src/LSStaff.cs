@@ -1,7 +1,7 @@
 using System;
 using System.Text.RegularExpressions;
-using GARTATRO.DAL_SQL;
-using GARTATRO.Model;
+using LS.DAL_SQL;
+using LS.Model;
 
 namespace GARTATRO.BLL
 {

@@ -1,5 +1,5 @@
-using GARTATRO.DAL_SQL;
-using GARTATRO.Model;
+using LS.DAL_SQL;
+using LS.Model;
 
 namespace GARTATRO.BLL
 {

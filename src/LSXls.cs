@@ -1,8 +1,8 @@
 using System;
 using System.Data;
 using System.IO;
-using GARTATRO.DAL_SQL;
-using GARTATRO.Model;
+using LS.DAL_SQL;
+using LS.Model;
 
 namespace GARTATRO.BLL
 {

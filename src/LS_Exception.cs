@@ -6,17 +6,17 @@ namespace GARTATRO.BLL
 {
     public class LS_Exception
     {
-        private datasetinfo dsinfo = new datasetinfo();
-        private ls_exception ExceptionDAO = new ls_exception();
+        private DataSetInfo dsinfo = new DataSetInfo();
+        private LSExceptionDAO ExceptionDAO = new LSExceptionDAO();
 
         // <summary>
         // 查询异常信息
         // </summary>
-        public LS.Model.datasetinfo selectexception()
+        public LS.Model.DataSetInfo selectexception()
         {
             // Each call replaces the field with the data-access result, discarding the instance
             // created at construction.
-            dsinfo = ExceptionDAO.selectexception();
+            dsinfo = ExceptionDAO.SelectException();
             return dsinfo;
         }
 

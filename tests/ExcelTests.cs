@@ -1,0 +1,100 @@
+using System.Data;
+using System.IO;
+using GARTATRO.BLL;
+using Xunit;
+
+namespace GARTATRO.BLL.Tests
+{
+    public class ExcelTests
+    {
+        private static DataTable Sample()
+        {
+            var dt = new DataTable();
+            dt.Columns.Add("人员编号");
+            dt.Columns.Add("姓名");
+            dt.Rows.Add("123", "张飞");
+            dt.Rows.Add("999", "刘备");
+            return dt;
+        }
+
+        private static string TempFile(string name)
+        {
+            return Path.Combine(Directory.CreateTempSubdirectory().FullName, name);
+        }
+
+        [Theory]
+        [InlineData("staff.xlsx")]
+        [InlineData("staff.xls")]
+        public void Workbook_WithHeader_ReadsBackTheSameTable(string name)
+        {
+            var file = TempFile(name);
+            using (var helper = new LSExcelHelper(file))
+            {
+                var written = helper.DataTableToExcel(Sample(), "sheet1", true);
+                Assert.Null(written.StrException);
+                Assert.Equal(3, written.RowsCount);
+            }
+
+            DataSet ds;
+            using (var helper = new LSExcelHelper(file))
+            {
+                var read = helper.ExcelToDataTable(true);
+                Assert.Null(read.StrException);
+                ds = read.Ds;
+            }
+
+            var dt = ds.Tables[0];
+            Assert.Equal(new[] { "人员编号", "姓名" }, new[] { dt.Columns[0].ColumnName, dt.Columns[1].ColumnName });
+            Assert.Equal(2, dt.Rows.Count);
+            Assert.Equal("刘备", dt.Rows[1]["姓名"]);
+        }
+
+        [Fact]
+        public void Workbook_WithoutHeader_ReadsEveryRowAsData()
+        {
+            var file = TempFile("staff.xls");
+            using (var helper = new LSExcelHelper(file))
+            {
+                Assert.Equal(2, helper.DataTableToExcel(Sample(), "sheet1", false).RowsCount);
+            }
+
+            using (var helper = new LSExcelHelper(file))
+            {
+                var dt = helper.ExcelToDataTable(false).Ds.Tables[0];
+                Assert.Equal("Column1", dt.Columns[0].ColumnName);
+                Assert.Equal(2, dt.Rows.Count);
+                Assert.Equal("123", dt.Rows[0][0]);
+            }
+        }
+
+        [Fact]
+        public void Workbook_WithARepeatedHeaderName_IsRefused()
+        {
+            var dt = new DataTable();
+            dt.Columns.Add("a");
+            dt.Columns.Add("b");
+            dt.Rows.Add("姓名", "姓名");
+            var file = TempFile("dup.xlsx");
+            using (var helper = new LSExcelHelper(file))
+            {
+                helper.DataTableToExcel(dt, "sheet1", false);
+            }
+
+            using (var helper = new LSExcelHelper(file))
+            {
+                Assert.Equal("EXCEL有重复的列名：姓名", helper.ExcelToDataTable(true).StrException);
+            }
+        }
+
+        [Fact]
+        public void DataTableToExcel_WithAnUnknownExtension_WritesNoRows()
+        {
+            using (var helper = new LSExcelHelper(TempFile("staff.csv")))
+            {
+                var written = helper.DataTableToExcel(Sample(), "sheet1", true);
+                Assert.Null(written.StrException);
+                Assert.Equal(0, written.RowsCount);
+            }
+        }
+    }
+}

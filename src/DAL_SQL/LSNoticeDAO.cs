@@ -1,5 +1,7 @@
 using System;
+using System.Data;
 using LS.DAL;
+using LS.Model;
 
 namespace LS.DAL_SQL
 {
@@ -8,6 +10,60 @@ namespace LS.DAL_SQL
     /// </summary>
     public class LSNoticeDAO
     {
+        /// <summary>
+        /// 查询单一项目的公告数据
+        /// </summary>
+        public DataSetInfo SelectNotice(string Id)
+        {
+            return SqlHelper.Select("LSNoticeDAO.cs SelectNotice", "SELECT * FROM ls_notice WHERE id = @p0", Id);
+        }
+
+        /// <summary>
+        /// 获取已上传的公告附件名，无则为空串
+        /// </summary>
+        public string GetAttachment(string Id)
+        {
+            try
+            {
+                return Convert.ToString(SqlHelper.Scalar("SELECT attachment FROM ls_notice WHERE id = @p0", Id));
+            }
+            catch (Exception ex)
+            {
+                SqlHelper.Log("LSNoticeDAO.cs GetAttachment", ex);
+                return "";
+            }
+        }
+
+        /// <summary>
+        /// 查询公告数据：部门的公告与“所有”部门的公告，第 PageNum 页（从 1 起），新的在前；失败为空表
+        /// </summary>
+        public DataTable Select(int PageNum, int PageRows, string Department)
+        {
+            return Page("Select", "department = @p2 OR department = '所有'", PageNum, PageRows, Department);
+        }
+
+        /// <summary>
+        /// 查询发布公告数据：管理员发布的公告，第 PageNum 页（从 1 起），新的在前；失败为空表
+        /// </summary>
+        public DataTable SelectM(int PageNum, int PageRows, string ManagerId)
+        {
+            return Page("SelectM", "managerid = @p2", PageNum, PageRows, ManagerId);
+        }
+
+        private static DataTable Page(string Method, string Where, int PageNum, int PageRows, string Value)
+        {
+            try
+            {
+                return SqlHelper.Query("SELECT * FROM ls_notice WHERE " + Where + " ORDER BY id DESC LIMIT @p0 OFFSET @p1",
+                    PageRows, Math.Max(PageNum - 1, 0) * PageRows, Value);
+            }
+            catch (Exception ex)
+            {
+                SqlHelper.Log("LSNoticeDAO.cs " + Method, ex);
+                return new DataTable();
+            }
+        }
+
         /// <summary>
         /// 添加公告，返回新公告的 id，失败为 0
         /// </summary>
@@ -25,6 +81,32 @@ namespace LS.DAL_SQL
                 SqlHelper.Log("LSNoticeDAO.cs InsNotice", ex);
                 return 0;
             }
+        }
+
+        /// <summary>
+        /// 更新发布公告
+        /// </summary>
+        public TransitInfo Up(int Id, string NoticeTitle, string NoticeContent, string Department, string NoticeManages, string ManagerId, string NoviceView)
+        {
+            return SqlHelper.Run("LSNoticeDAO.cs Up",
+                "UPDATE ls_notice SET title = @p1, content = @p2, department = @p3, noticemanages = @p4, managerid = @p5, noviceview = @p6 " +
+                "WHERE id = @p0", Id, NoticeTitle, NoticeContent, Department, NoticeManages, ManagerId, NoviceView);
+        }
+
+        /// <summary>
+        /// 更新上传的公告附件
+        /// </summary>
+        public TransitInfo Up(string Id, string Att)
+        {
+            return SqlHelper.Run("LSNoticeDAO.cs Up", "UPDATE ls_notice SET attachment = @p1 WHERE id = @p0", Id, Att);
+        }
+
+        /// <summary>
+        /// 删除公告信息
+        /// </summary>
+        public TransitInfo DelNotice(string Id)
+        {
+            return SqlHelper.Run("LSNoticeDAO.cs DelNotice", "DELETE FROM ls_notice WHERE id = @p0", Id);
         }
     }
 }

@@ -55,7 +55,7 @@ namespace LS.DAL_SQL
             try
             {
                 return SqlHelper.Query("SELECT * FROM ls_notice WHERE " + Where + " ORDER BY id DESC LIMIT @p0 OFFSET @p1",
-                    PageRows, Math.Max(PageNum - 1, 0) * PageRows, Value);
+                    PageRows, (PageNum - 1) * PageRows, Value);
             }
             catch (Exception ex)
             {

@@ -1,0 +1,85 @@
+using System;
+using System.Globalization;
+using LS.DAL;
+using LS.Model;
+
+namespace LS.DAL_SQL
+{
+    /// <summary>
+    /// 人员日志 ls_stafflog，按 id 排序，新的在前
+    /// </summary>
+    public class LSStaffLogDAO
+    {
+        /// <summary>
+        /// 插入日志
+        /// </summary>
+        public TransitInfo Ins(string LoginId, string LoginType, string Name, string LoginTime, string LoginIp, string Result)
+        {
+            return SqlHelper.Run("LSStaffLogDAO.cs Ins",
+                "INSERT INTO ls_stafflog (\"人员编号\", \"登录方式\", \"姓名\", \"登录时间\", \"登录IP\", \"密码验证\") VALUES (@p0, @p1, @p2, @p3, @p4, @p5)",
+                LoginId, LoginType, Name, LoginTime, LoginIp, Result);
+        }
+
+        /// <summary>
+        /// 检索日志，一页
+        /// </summary>
+        public DataSetInfo SelectStaffLog(int StarRows, int PageRows)
+        {
+            return SqlHelper.Select("LSStaffLogDAO.cs SelectStaffLog",
+                "SELECT * FROM ls_stafflog ORDER BY id DESC LIMIT @p0 OFFSET @p1", PageRows, StarRows);
+        }
+
+        /// <summary>
+        /// 一个人员的日志
+        /// </summary>
+        public DataSetInfo SelectStaffLog(string StaffId)
+        {
+            return SqlHelper.Select("LSStaffLogDAO.cs SelectStaffLog",
+                "SELECT * FROM ls_stafflog WHERE \"人员编号\" = @p0 ORDER BY id DESC", StaffId);
+        }
+
+        /// <summary>
+        /// 最近一次禁用的时间；没有禁用记录或无法读取时为 DateTime.MaxValue（不自动解禁）
+        /// </summary>
+        public DateTime GetForbidDate(string StaffId)
+        {
+            try
+            {
+                var time = SqlHelper.Scalar("SELECT \"登录时间\" FROM ls_stafflog WHERE \"人员编号\" = @p0 AND \"密码验证\" = '禁用' " +
+                    "ORDER BY id DESC LIMIT 1", StaffId);
+                return DateTime.TryParse(Convert.ToString(time), new Mg().Cu(), DateTimeStyles.None, out var date) ? date : DateTime.MaxValue;
+            }
+            catch (Exception ex)
+            {
+                SqlHelper.Log("LSStaffLogDAO.cs GetForbidDate", ex);
+                return DateTime.MaxValue;
+            }
+        }
+
+        /// <summary>
+        /// 保留的最早一行的 id：该人员第 KeepCount 新的日志；不足 KeepCount 行或异常为 0（不删除），KeepCount 小于 1 为 int.MaxValue（全部删除）
+        /// </summary>
+        public int GetId(string StaffId, int KeepCount)
+        {
+            if (KeepCount < 1) return int.MaxValue;
+            try
+            {
+                return Convert.ToInt32(SqlHelper.Scalar("SELECT ifnull((SELECT id FROM ls_stafflog WHERE \"人员编号\" = @p0 " +
+                    "ORDER BY id DESC LIMIT 1 OFFSET @p1), 0)", StaffId, KeepCount - 1));
+            }
+            catch (Exception ex)
+            {
+                SqlHelper.Log("LSStaffLogDAO.cs GetId", ex);
+                return 0;
+            }
+        }
+
+        /// <summary>
+        /// 删除该人员 id 小于 Id 的日志
+        /// </summary>
+        public TransitInfo DelAll(string StaffId, int Id)
+        {
+            return SqlHelper.Run("LSStaffLogDAO.cs DelAll", "DELETE FROM ls_stafflog WHERE \"人员编号\" = @p0 AND id < @p1", StaffId, Id);
+        }
+    }
+}

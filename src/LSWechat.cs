@@ -41,7 +41,7 @@ namespace GARTATRO.BLL
         public TransitInfo InsWechat(string AppId, string Appsecret, string OpenAppid, string OpenAppsecret,
             string Domain)
         {
-            if (LsPublicClassDAO.ExistTable("ls_wechat"))
+            if (LsPublicClassDAO.Rows("ls_wechat") > 0)
                 trinfo = LsWechatDAO.UpdateWechat(AppId, Appsecret, OpenAppid, OpenAppsecret, Domain);
             else
                 trinfo = LsWechatDAO.InsWechat(AppId, Appsecret, OpenAppid, OpenAppsecret, Domain);

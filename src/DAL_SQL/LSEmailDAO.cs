@@ -1,0 +1,72 @@
+using System;
+using System.Data;
+using LS.DAL;
+using LS.Model;
+
+namespace LS.DAL_SQL
+{
+    /// <summary>
+    /// 邮箱设置 ls_email（一行）
+    /// </summary>
+    public class LSEmailDAO
+    {
+        /// <summary>
+        /// 查询邮箱设置。列序：前六列是发送必填的设置（id 与发件地址、帐户、SMTP、端口、签名），
+        /// 第七、八列是测试邮件的地址与内容，密码可为空，放在其后。
+        /// </summary>
+        public DataTable SelectEmailSet()
+        {
+            try
+            {
+                return SqlHelper.Query("SELECT id, emailname, username, smtpname, smtpport, emailsign, testemail, testnote, passwd, testtime " +
+                    "FROM ls_email ORDER BY id");
+            }
+            catch (Exception ex)
+            {
+                SqlHelper.Log("LSEmailDAO.cs SelectEmailSet", ex);
+                return new DataTable();
+            }
+        }
+
+        /// <summary>
+        /// 获取发送方邮件地址（用于找回密码）
+        /// </summary>
+        public string GetEmailName()
+        {
+            return Value("GetEmailName", "emailname");
+        }
+
+        /// <summary>
+        /// 获取测试邮件发送时间
+        /// </summary>
+        public string GetTestTime()
+        {
+            return Value("GetTestTime", "testtime");
+        }
+
+        /// <summary>
+        /// 更新邮件设置，密码为加密后的
+        /// </summary>
+        public TransitInfo UpdateEmailSet(string EmailName, string UserName, string Passwd, string SmtpName,
+            string SmtpPort, string EmailSign, string TestEmail, string TestNote, string TestTime)
+        {
+            return SqlHelper.Run("LSEmailDAO.cs UpdateEmailSet",
+                "UPDATE ls_email SET emailname = @p0, username = @p1, passwd = @p2, smtpname = @p3, smtpport = @p4, " +
+                "emailsign = @p5, testemail = @p6, testnote = @p7, testtime = @p8",
+                EmailName, UserName, Passwd, SmtpName, SmtpPort, EmailSign, TestEmail, TestNote, TestTime);
+        }
+
+        private static string Value(string Method, string Column)
+        {
+            try
+            {
+                return Convert.ToString(SqlHelper.Scalar("SELECT " + Column + " FROM ls_email ORDER BY id LIMIT 1"));
+            }
+            catch (Exception ex)
+            {
+                SqlHelper.Log("LSEmailDAO.cs " + Method, ex);
+                return string.Empty;
+            }
+        }
+    }
+}

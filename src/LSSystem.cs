@@ -117,7 +117,7 @@ namespace GARTATRO.BLL
         {
             try
             {
-                File.Delete(DataBackPath + "\\" + DataBackFileName);
+                File.Delete(Path.Combine(DataBackPath, DataBackFileName));
             }
             catch (Exception Ex)
             {

@@ -168,6 +168,31 @@ namespace LS.DAL
         }
 
         /// <summary>
+        /// 读取一个值；异常记入 ls_exception，返回 Fail
+        /// </summary>
+        /// <param name="Where">"文件 方法"</param>
+        public static T Get<T>(string Where, T Fail, Func<T> Read)
+        {
+            try
+            {
+                return Read();
+            }
+            catch (Exception ex)
+            {
+                Log(Where, ex);
+                return Fail;
+            }
+        }
+
+        /// <summary>
+        /// 查询结果第一列的值
+        /// </summary>
+        public static string[] Column(string Sql, params object[] Args)
+        {
+            return Query(Sql, Args).AsEnumerable().Select(row => row[0].ToString()).ToArray();
+        }
+
+        /// <summary>
         /// 记录异常，返回其消息
         /// </summary>
         public static string Log(string Where, Exception Ex)

@@ -1,6 +1,4 @@
-using System;
 using System.Data;
-using System.Linq;
 using LS.DAL;
 using LS.Model;
 
@@ -41,15 +39,8 @@ namespace LS.DAL_SQL
         /// </summary>
         public DataTable SelectDepartment()
         {
-            try
-            {
-                return SqlHelper.Query("SELECT * FROM ls_department ORDER BY id");
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSDepartmentDAO.cs SelectDepartment", ex);
-                return new DataTable();
-            }
+            return SqlHelper.Get("LSDepartmentDAO.cs SelectDepartment", new DataTable(),
+                () => SqlHelper.Query("SELECT * FROM ls_department ORDER BY id"));
         }
 
         /// <summary>
@@ -57,16 +48,8 @@ namespace LS.DAL_SQL
         /// </summary>
         public string[] GetDepartment()
         {
-            try
-            {
-                return SqlHelper.Query("SELECT department FROM ls_department ORDER BY id").AsEnumerable()
-                    .Select(row => row[0].ToString()).ToArray();
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSDepartmentDAO.cs GetDepartment", ex);
-                return new string[0];
-            }
+            return SqlHelper.Get("LSDepartmentDAO.cs GetDepartment", new string[0],
+                () => SqlHelper.Column("SELECT department FROM ls_department ORDER BY id"));
         }
     }
 }

@@ -15,16 +15,8 @@ namespace LS.DAL_SQL
         /// </summary>
         public DataTable SelectEmailSet()
         {
-            try
-            {
-                return SqlHelper.Query("SELECT emailname, username, passwd, smtpname, smtpport, emailsign, testemail, testnote, testtime " +
-                    "FROM ls_email ORDER BY id");
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSEmailDAO.cs SelectEmailSet", ex);
-                return new DataTable();
-            }
+            return SqlHelper.Get("LSEmailDAO.cs SelectEmailSet", new DataTable(), () => SqlHelper.Query(
+                "SELECT emailname, username, passwd, smtpname, smtpport, emailsign, testemail, testnote, testtime FROM ls_email ORDER BY id"));
         }
 
         /// <summary>
@@ -57,15 +49,8 @@ namespace LS.DAL_SQL
 
         private static string Value(string Method, string Column)
         {
-            try
-            {
-                return Convert.ToString(SqlHelper.Scalar("SELECT " + Column + " FROM ls_email ORDER BY id LIMIT 1"));
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSEmailDAO.cs " + Method, ex);
-                return string.Empty;
-            }
+            return SqlHelper.Get("LSEmailDAO.cs " + Method, string.Empty,
+                () => Convert.ToString(SqlHelper.Scalar("SELECT " + Column + " FROM ls_email ORDER BY id LIMIT 1")));
         }
     }
 }

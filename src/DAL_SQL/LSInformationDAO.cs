@@ -46,15 +46,8 @@ namespace LS.DAL_SQL
 
         private static int Number(string Method, string Column)
         {
-            try
-            {
-                return Convert.ToInt32(SqlHelper.Scalar("SELECT " + Column + " FROM ls_information ORDER BY id LIMIT 1"));
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSInformationDAO.cs " + Method, ex);
-                return 0;
-            }
+            return SqlHelper.Get("LSInformationDAO.cs " + Method, 0,
+                () => Convert.ToInt32(SqlHelper.Scalar("SELECT " + Column + " FROM ls_information ORDER BY id LIMIT 1")));
         }
 
         /// <summary>
@@ -84,15 +77,8 @@ namespace LS.DAL_SQL
         //失败为空串
         private static string Text(string Method, string Column)
         {
-            try
-            {
-                return Convert.ToString(SqlHelper.Scalar("SELECT " + Column + " FROM ls_information ORDER BY id LIMIT 1"));
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSInformationDAO.cs " + Method, ex);
-                return string.Empty;
-            }
+            return SqlHelper.Get("LSInformationDAO.cs " + Method, string.Empty,
+                () => Convert.ToString(SqlHelper.Scalar("SELECT " + Column + " FROM ls_information ORDER BY id LIMIT 1")));
         }
 
         /// <summary>
@@ -166,15 +152,7 @@ namespace LS.DAL_SQL
         private static long Ic(string Method, string Column, long Fail)
         {
             var value = Text(Method, Column);
-            try
-            {
-                return value == string.Empty ? Fail : Convert.ToInt64(value, new Mg().Cu());
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSInformationDAO.cs " + Method, ex);
-                return Fail;
-            }
+            return value == string.Empty ? Fail : SqlHelper.Get("LSInformationDAO.cs " + Method, Fail, () => Convert.ToInt64(value, new Mg().Cu()));
         }
 
         /// <summary>
@@ -182,15 +160,8 @@ namespace LS.DAL_SQL
         /// </summary>
         public string GetDataName()
         {
-            try
-            {
-                return Path.GetFileName(new SqliteConnectionStringBuilder(SqlHelper.ConnString).DataSource);
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSInformationDAO.cs GetDataName", ex);
-                return string.Empty;
-            }
+            return SqlHelper.Get("LSInformationDAO.cs GetDataName", string.Empty,
+                () => Path.GetFileName(new SqliteConnectionStringBuilder(SqlHelper.ConnString).DataSource));
         }
 
         /// <summary>

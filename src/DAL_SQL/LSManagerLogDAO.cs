@@ -44,17 +44,12 @@ namespace LS.DAL_SQL
         /// </summary>
         public DateTime GetForbidDate(string UserName)
         {
-            try
+            return SqlHelper.Get("LSManagerLogDAO.cs GetForbidDate", DateTime.MaxValue, () =>
             {
                 var time = SqlHelper.Scalar("SELECT \"登录时间\" FROM ls_managerlog WHERE \"登录名\" = @p0 AND \"密码验证\" = '禁用' " +
                     "ORDER BY id DESC LIMIT 1", UserName);
-                return time == null || time == DBNull.Value ? DateTime.MaxValue : DateTime.Parse(time.ToString(), new Mg().Cu());
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSManagerLogDAO.cs GetForbidDate", ex);
-                return DateTime.MaxValue;
-            }
+                return time == null ? DateTime.MaxValue : DateTime.Parse(time.ToString(), new Mg().Cu());
+            });
         }
 
         /// <summary>
@@ -73,16 +68,8 @@ namespace LS.DAL_SQL
         /// </summary>
         public int GetId(string ManagerLoginName, int KeepCount)
         {
-            try
-            {
-                return Convert.ToInt32(SqlHelper.Scalar("SELECT id FROM ls_managerlog WHERE \"登录名\" = @p0 ORDER BY id DESC LIMIT 1 OFFSET @p1",
-                    ManagerLoginName, KeepCount));
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSManagerLogDAO.cs GetId", ex);
-                return 0;
-            }
+            return SqlHelper.Get("LSManagerLogDAO.cs GetId", 0, () => Convert.ToInt32(SqlHelper.Scalar(
+                "SELECT id FROM ls_managerlog WHERE \"登录名\" = @p0 ORDER BY id DESC LIMIT 1 OFFSET @p1", ManagerLoginName, KeepCount)));
         }
 
         /// <summary>

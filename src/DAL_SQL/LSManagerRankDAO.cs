@@ -1,5 +1,3 @@
-using System;
-using System.Linq;
 using LS.DAL;
 using LS.Model;
 
@@ -55,15 +53,7 @@ namespace LS.DAL_SQL
 
         private static string[] Column(string Method, string Sql, params object[] Args)
         {
-            try
-            {
-                return SqlHelper.Query(Sql, Args).Rows.Cast<System.Data.DataRow>().Select(row => row[0].ToString()).ToArray();
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSManagerRankDAO.cs " + Method, ex);
-                return null;
-            }
+            return SqlHelper.Get("LSManagerRankDAO.cs " + Method, null, () => SqlHelper.Column(Sql, Args));
         }
     }
 }

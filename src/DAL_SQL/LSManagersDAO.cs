@@ -120,28 +120,13 @@ namespace LS.DAL_SQL
 
         private static int Count(string Method, string Sql, params object[] Args)
         {
-            try
-            {
-                return Convert.ToInt32(SqlHelper.Scalar(Sql, Args));
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSManagersDAO.cs " + Method, ex);
-                return -1;
-            }
+            return SqlHelper.Get("LSManagersDAO.cs " + Method, -1, () => Convert.ToInt32(SqlHelper.Scalar(Sql, Args)));
         }
 
         private static string Text(string Method, string Sql, params object[] Args)
         {
-            try
-            {
-                return Convert.ToString(SqlHelper.Scalar(Sql, Args), System.Globalization.CultureInfo.InvariantCulture);
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSManagersDAO.cs " + Method, ex);
-                return "";
-            }
+            return SqlHelper.Get("LSManagersDAO.cs " + Method, "",
+                () => Convert.ToString(SqlHelper.Scalar(Sql, Args), System.Globalization.CultureInfo.InvariantCulture));
         }
     }
 }

@@ -23,15 +23,8 @@ namespace LS.DAL_SQL
         /// </summary>
         public string GetAttachment(string Id)
         {
-            try
-            {
-                return Convert.ToString(SqlHelper.Scalar("SELECT attachment FROM ls_notice WHERE id = @p0", Id));
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSNoticeDAO.cs GetAttachment", ex);
-                return "";
-            }
+            return SqlHelper.Get("LSNoticeDAO.cs GetAttachment", "",
+                () => Convert.ToString(SqlHelper.Scalar("SELECT attachment FROM ls_notice WHERE id = @p0", Id)));
         }
 
         /// <summary>
@@ -52,16 +45,8 @@ namespace LS.DAL_SQL
 
         private static DataTable Page(string Method, string Where, int PageNum, int PageRows, string Value)
         {
-            try
-            {
-                return SqlHelper.Query("SELECT * FROM ls_notice WHERE " + Where + " ORDER BY id DESC LIMIT @p0 OFFSET @p1",
-                    PageRows, (PageNum - 1) * PageRows, Value);
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSNoticeDAO.cs " + Method, ex);
-                return new DataTable();
-            }
+            return SqlHelper.Get("LSNoticeDAO.cs " + Method, new DataTable(), () => SqlHelper.Query(
+                "SELECT * FROM ls_notice WHERE " + Where + " ORDER BY id DESC LIMIT @p0 OFFSET @p1", PageRows, (PageNum - 1) * PageRows, Value));
         }
 
         /// <summary>
@@ -69,18 +54,10 @@ namespace LS.DAL_SQL
         /// </summary>
         public int InsNotice(string NoticeTitle, string NoticeContent, string Department, string NoticeManages, string ManagerId, string NoviceView)
         {
-            try
-            {
-                return Convert.ToInt32(SqlHelper.Scalar(
-                    "INSERT INTO ls_notice (title, content, department, noticemanages, managerid, noviceview, addtime) " +
-                    "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6) RETURNING id",
-                    NoticeTitle, NoticeContent, Department, NoticeManages, ManagerId, NoviceView, DateTime.Now.ToString(new Mg().Cu())));
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSNoticeDAO.cs InsNotice", ex);
-                return 0;
-            }
+            return SqlHelper.Get("LSNoticeDAO.cs InsNotice", 0, () => Convert.ToInt32(SqlHelper.Scalar(
+                "INSERT INTO ls_notice (title, content, department, noticemanages, managerid, noviceview, addtime) " +
+                "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6) RETURNING id",
+                NoticeTitle, NoticeContent, Department, NoticeManages, ManagerId, NoviceView, DateTime.Now.ToString(new Mg().Cu()))));
         }
 
         /// <summary>

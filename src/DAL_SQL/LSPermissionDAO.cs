@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Linq;
 using LS.DAL;
 using LS.Model;
 
@@ -52,16 +51,8 @@ namespace LS.DAL_SQL
         /// </summary>
         public string[] GetDepartment(string StaffId, string Role)
         {
-            try
-            {
-                return SqlHelper.Query("SELECT department FROM ls_permission WHERE staffid = @p0 AND role = @p1 ORDER BY id", StaffId, Role)
-                    .AsEnumerable().Select(row => row[0].ToString()).ToArray();
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSPermissionDAO.cs GetDepartment", ex);
-                return new string[0];
-            }
+            return SqlHelper.Get("LSPermissionDAO.cs GetDepartment", new string[0], () => SqlHelper.Column(
+                "SELECT department FROM ls_permission WHERE staffid = @p0 AND role = @p1 ORDER BY id", StaffId, Role));
         }
 
         /// <summary>
@@ -79,15 +70,8 @@ namespace LS.DAL_SQL
         /// </summary>
         public DataTable SelectPermission(string Role, string Department)
         {
-            try
-            {
-                return SqlHelper.Query("SELECT * FROM ls_permission WHERE role = @p0 AND " + InDepartment + " ORDER BY id", Role, Department);
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSPermissionDAO.cs SelectPermission", ex);
-                return new DataTable();
-            }
+            return SqlHelper.Get("LSPermissionDAO.cs SelectPermission", new DataTable(), () => SqlHelper.Query(
+                "SELECT * FROM ls_permission WHERE role = @p0 AND " + InDepartment + " ORDER BY id", Role, Department));
         }
 
         /// <summary>
@@ -101,15 +85,8 @@ namespace LS.DAL_SQL
 
         private static int Count(string Method, string Where, params object[] Args)
         {
-            try
-            {
-                return Convert.ToInt32(SqlHelper.Scalar("SELECT COUNT(*) FROM ls_permission WHERE " + Where, Args));
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSPermissionDAO.cs " + Method, ex);
-                return 0;
-            }
+            return SqlHelper.Get("LSPermissionDAO.cs " + Method, 0,
+                () => Convert.ToInt32(SqlHelper.Scalar("SELECT COUNT(*) FROM ls_permission WHERE " + Where, Args)));
         }
     }
 }

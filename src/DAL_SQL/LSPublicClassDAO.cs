@@ -97,16 +97,8 @@ namespace LS.DAL_SQL
         /// </summary>
         public string[] GetIsNullField(string Table)
         {
-            try
-            {
-                return SqlHelper.Query("SELECT name FROM pragma_table_info(@p0) WHERE \"notnull\" = 1", Table)
-                    .AsEnumerable().Select(row => row["name"].ToString()).ToArray();
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSPublicClassDAO.cs GetIsNullField", ex);
-                return new string[0];
-            }
+            return SqlHelper.Get("LSPublicClassDAO.cs GetIsNullField", new string[0],
+                () => SqlHelper.Column("SELECT name FROM pragma_table_info(@p0) WHERE \"notnull\" = 1", Table));
         }
 
         /// <summary>
@@ -161,15 +153,7 @@ namespace LS.DAL_SQL
 
         private static int Count(string Where, string Sql, params object[] Args)
         {
-            try
-            {
-                return Convert.ToInt32(SqlHelper.Scalar(Sql, Args));
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log(Where, ex);
-                return 0;
-            }
+            return SqlHelper.Get(Where, 0, () => Convert.ToInt32(SqlHelper.Scalar(Sql, Args)));
         }
     }
 }

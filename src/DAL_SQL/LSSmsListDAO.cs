@@ -46,15 +46,8 @@ namespace LS.DAL_SQL
         //该状态的第一个账户的字段，没有为空串
         private static string Value(string Method, string Column, string Status)
         {
-            try
-            {
-                return Convert.ToString(SqlHelper.Scalar("SELECT " + Column + " FROM ls_smslist WHERE status = @p0 ORDER BY id LIMIT 1", Status));
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSSmsListDAO.cs " + Method, ex);
-                return string.Empty;
-            }
+            return SqlHelper.Get("LSSmsListDAO.cs " + Method, string.Empty, () => Convert.ToString(
+                SqlHelper.Scalar("SELECT " + Column + " FROM ls_smslist WHERE status = @p0 ORDER BY id LIMIT 1", Status)));
         }
     }
 }

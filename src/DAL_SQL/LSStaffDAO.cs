@@ -91,16 +91,8 @@ namespace LS.DAL_SQL
         /// </summary>
         public int DuplicateCheck(string Value, string Id)
         {
-            try
-            {
-                return Convert.ToInt32(SqlHelper.Scalar("SELECT COUNT(*) FROM ls_staff WHERE id <> @p1 AND " +
-                    "@p0 IN (\"人员编号\", \"登录名\", \"智能卡\", \"电话\", \"邮箱\")", Value, Id));
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSStaffDAO.cs DuplicateCheck", ex);
-                return -1;
-            }
+            return SqlHelper.Get("LSStaffDAO.cs DuplicateCheck", -1, () => Convert.ToInt32(SqlHelper.Scalar(
+                "SELECT COUNT(*) FROM ls_staff WHERE id <> @p1 AND @p0 IN (\"人员编号\", \"登录名\", \"智能卡\", \"电话\", \"邮箱\")", Value, Id)));
         }
 
         /// <summary>
@@ -349,16 +341,8 @@ namespace LS.DAL_SQL
         /// </summary>
         public string[] SelectStaffId()
         {
-            try
-            {
-                return SqlHelper.Query("SELECT \"人员编号\" FROM ls_staff ORDER BY id").AsEnumerable()
-                    .Select(row => row[0].ToString()).ToArray();
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSStaffDAO.cs SelectStaffId", ex);
-                return new string[0];
-            }
+            return SqlHelper.Get("LSStaffDAO.cs SelectStaffId", new string[0],
+                () => SqlHelper.Column("SELECT \"人员编号\" FROM ls_staff ORDER BY id"));
         }
 
         /// <summary>
@@ -366,17 +350,9 @@ namespace LS.DAL_SQL
         /// </summary>
         public string SelectMaxId()
         {
-            try
-            {
-                var max = SqlHelper.Scalar("SELECT \"人员编号\" FROM ls_staff WHERE \"人员编号\" <> '' AND \"人员编号\" NOT GLOB '*[^0-9]*' " +
-                    "ORDER BY length(ltrim(\"人员编号\", '0')) DESC, ltrim(\"人员编号\", '0') DESC LIMIT 1");
-                return max == null ? "0" : Convert.ToString(max);
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSStaffDAO.cs SelectMaxId", ex);
-                return string.Empty;
-            }
+            return SqlHelper.Get("LSStaffDAO.cs SelectMaxId", string.Empty, () => Convert.ToString(SqlHelper.Scalar(
+                "SELECT \"人员编号\" FROM ls_staff WHERE \"人员编号\" <> '' AND \"人员编号\" NOT GLOB '*[^0-9]*' " +
+                "ORDER BY length(ltrim(\"人员编号\", '0')) DESC, ltrim(\"人员编号\", '0') DESC LIMIT 1") ?? "0"));
         }
 
         /// <summary>
@@ -439,29 +415,12 @@ namespace LS.DAL_SQL
 
         private static string Text(string Method, string Sql, params object[] Args)
         {
-            try
-            {
-                var value = SqlHelper.Scalar(Sql, Args);
-                return value == null ? null : Convert.ToString(value);
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSStaffDAO.cs " + Method, ex);
-                return null;
-            }
+            return SqlHelper.Get("LSStaffDAO.cs " + Method, null, () => SqlHelper.Scalar(Sql, Args)?.ToString());
         }
 
         private static int Number(string Method, string Sql, params object[] Args)
         {
-            try
-            {
-                return Convert.ToInt32(SqlHelper.Scalar(Sql, Args));
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSStaffDAO.cs " + Method, ex);
-                return 0;
-            }
+            return SqlHelper.Get("LSStaffDAO.cs " + Method, 0, () => Convert.ToInt32(SqlHelper.Scalar(Sql, Args)));
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using LS.DAL;
 using LS.Model;
 
@@ -43,17 +42,12 @@ namespace LS.DAL_SQL
         /// </summary>
         public DateTime GetForbidDate(string StaffId)
         {
-            try
+            return SqlHelper.Get("LSStaffLogDAO.cs GetForbidDate", DateTime.MaxValue, () =>
             {
                 var time = SqlHelper.Scalar("SELECT \"登录时间\" FROM ls_stafflog WHERE \"人员编号\" = @p0 AND \"密码验证\" = '禁用' " +
                     "ORDER BY id DESC LIMIT 1", StaffId);
-                return DateTime.TryParse(Convert.ToString(time), new Mg().Cu(), DateTimeStyles.None, out var date) ? date : DateTime.MaxValue;
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSStaffLogDAO.cs GetForbidDate", ex);
-                return DateTime.MaxValue;
-            }
+                return time == null ? DateTime.MaxValue : DateTime.Parse(time.ToString(), new Mg().Cu());
+            });
         }
 
         /// <summary>
@@ -62,16 +56,8 @@ namespace LS.DAL_SQL
         public int GetId(string StaffId, int KeepCount)
         {
             if (KeepCount < 1) return int.MaxValue;
-            try
-            {
-                return Convert.ToInt32(SqlHelper.Scalar("SELECT ifnull((SELECT id FROM ls_stafflog WHERE \"人员编号\" = @p0 " +
-                    "ORDER BY id DESC LIMIT 1 OFFSET @p1), 0)", StaffId, KeepCount - 1));
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSStaffLogDAO.cs GetId", ex);
-                return 0;
-            }
+            return SqlHelper.Get("LSStaffLogDAO.cs GetId", 0, () => Convert.ToInt32(SqlHelper.Scalar(
+                "SELECT ifnull((SELECT id FROM ls_stafflog WHERE \"人员编号\" = @p0 ORDER BY id DESC LIMIT 1 OFFSET @p1), 0)", StaffId, KeepCount - 1)));
         }
 
         /// <summary>

@@ -40,16 +40,8 @@ namespace LS.DAL_SQL
         /// </summary>
         public string GetWechatTemplate(string TemplateCategories)
         {
-            try
-            {
-                return Convert.ToString(SqlHelper.Scalar(
-                    "SELECT template FROM ls_wechatnotice WHERE templatecategories = @p0 ORDER BY id LIMIT 1", TemplateCategories));
-            }
-            catch (Exception ex)
-            {
-                SqlHelper.Log("LSWechatNoticeDAO.cs GetWechatTemplate", ex);
-                return string.Empty;
-            }
+            return SqlHelper.Get("LSWechatNoticeDAO.cs GetWechatTemplate", string.Empty, () => Convert.ToString(SqlHelper.Scalar(
+                "SELECT template FROM ls_wechatnotice WHERE templatecategories = @p0 ORDER BY id LIMIT 1", TemplateCategories)));
         }
     }
 }

@@ -44,9 +44,9 @@ namespace GARTATRO.BLL
         /// <returns>写入的行数</returns>
         public TransitInfo DataTableToExcel(DataTable Data, string SheetName, bool IsColumnWritten)
         {
-            // The file is opened or created before the extension is checked, so an unknown
-            // extension still leaves a file and returns RowsCount 0.
-            fs = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            // The file is created, or an existing one cut to nothing, before the extension is checked,
+            // so an unknown extension still leaves a file and returns RowsCount 0.
+            fs = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite);
             // ".xlsx" is tested first because ".xls" also matches it. The extension only has to
             // appear after the first character, not at the end.
             if (fileName.IndexOf(".xlsx", StringComparison.Ordinal) > 0)

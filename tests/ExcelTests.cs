@@ -1,5 +1,6 @@
 using System.Data;
 using System.IO;
+using System.IO.Compression;
 using GARTATRO.BLL;
 using Xunit;
 
@@ -47,6 +48,40 @@ namespace GARTATRO.BLL.Tests
             Assert.Equal(new[] { "人员编号", "姓名" }, new[] { dt.Columns[0].ColumnName, dt.Columns[1].ColumnName });
             Assert.Equal(2, dt.Rows.Count);
             Assert.Equal("刘备", dt.Rows[1]["姓名"]);
+        }
+
+        [Fact]
+        public void Workbook_WrittenOverALargerOne_HoldsOnlyTheNewRows()
+        {
+            var file = TempFile("export.xlsx");
+            var large = Sample();
+            for (var i = 0; i < 300; i++)
+            {
+                large.Rows.Add(i.ToString(), "人员" + i);
+            }
+            var small = Sample();
+            small.Rows.RemoveAt(1);
+            foreach (var dt in new[] { large, small })
+            {
+                using (var helper = new LSExcelHelper(file))
+                {
+                    Assert.Null(helper.DataTableToExcel(dt, "sheet1", true).StrException);
+                }
+            }
+
+            using (var zip = ZipFile.OpenRead(file))
+            {
+                foreach (var entry in zip.Entries)
+                {
+                    entry.Open().CopyTo(Stream.Null);
+                }
+            }
+            using (var helper = new LSExcelHelper(file))
+            {
+                var dt = helper.ExcelToDataTable(true).Ds.Tables[0];
+                Assert.Single(dt.Rows);
+                Assert.Equal("张飞", dt.Rows[0]["姓名"]);
+            }
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System.Data;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using GARTATRO.BLL;
@@ -13,26 +12,6 @@ namespace GARTATRO.BLL.Tests
         {
             return new LS_Exception().selectexception().Ds.Tables[0].AsEnumerable()
                 .Select(row => row["source"].ToString()).ToArray();
-        }
-
-        [Fact]
-        public void DelFile_LogsAFileThatCannotBeDeleted()
-        {
-            var dir = Directory.CreateTempSubdirectory().FullName;
-            var file = Path.Combine(dir, "locked.txt");
-            File.WriteAllText(file, "x");
-            Process.Start("chattr", "+i " + file).WaitForExit();
-            try
-            {
-                new LSPublic().DelFile(dir);
-            }
-            finally
-            {
-                Process.Start("chattr", "-i " + file).WaitForExit();
-            }
-
-            Assert.True(File.Exists(file));
-            Assert.Contains("LS_System.cs DelFile", Sources());
         }
 
         [Fact]

@@ -62,7 +62,7 @@ namespace GARTATRO.BLL.Tests
         }
 
         [Fact]
-        public void Login_DisabledAccountIsLetInOnly180MinutesAfterItsDisableRow()
+        public void Login_DisabledAccountIsLetInOnly180MinutesAfterItsDisableRow_AndALaterDisableByAnAdminHolds()
         {
             Disable();
             ForbidAt(DateTime.Now.AddMinutes(-170));
@@ -73,6 +73,10 @@ namespace GARTATRO.BLL.Tests
             Assert.Equal("正常", Row("admin")["zhuangtai"]);
             Assert.Equal(new[] { "正确", "状态重置为正常", "禁用" }, Results().Take(3));
             Assert.Equal("4", manager.Login("admin", "bad", "")[4]);
+
+            manager.UpdateManager(Row("admin")["id"].ToString(), "admin", "管理员", "1234567890", "超级管理员", "禁用");
+            Assert.Equal("3", manager.Login("admin", AdminPassword, "")[0]);
+            Assert.Equal("禁用", Row("admin")["zhuangtai"]);
         }
 
         [Fact]

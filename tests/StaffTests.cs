@@ -182,7 +182,7 @@ namespace GARTATRO.BLL.Tests
         }
 
         [Fact]
-        public void Login_CountsWrongTriesInARow_DisablesAtTheLimit_AndLetsInAfter180Minutes()
+        public void Login_CountsWrongTriesInARow_DisablesAtTheLimit_AndLetsInAfter180Minutes_ButNotAfterADisableByAnAdmin()
         {
             Assert.Equal(new[] { "2", "4" }, staff.Login("123", "bad", "").Where((v, i) => i == 0 || i == 5));
             staff.Login("123", "pass123", "");
@@ -196,6 +196,8 @@ namespace GARTATRO.BLL.Tests
             Assert.Equal("0", staff.Login("123", "pass123", "")[0]);
             Assert.Equal("正常", Row("123")["帐号状态"]);
 
+            staff.SetStaffZhuangtai(Id("123"), "禁用");
+            Assert.Equal("3", staff.Login("123", "pass123", "")[0]);
             staff.SetStaffZhuangtai(Id("999"), "禁用");
             Assert.Equal("3", staff.Login("999", "pass999", "")[0]);
         }

@@ -40,13 +40,14 @@ namespace LS.DAL_SQL
         }
 
         /// <summary>
-        /// 最近一次禁用的时间；无禁用记录或失败为 DateTime.MaxValue（不自动启用）
+        /// 最近一次禁用的时间，该禁用须未被其后的正确登录或“状态重置为正常”结束；无此记录或失败为 DateTime.MaxValue（不自动启用）
         /// </summary>
         public DateTime GetForbidDate(string UserName)
         {
             return SqlHelper.Get("LSManagerLogDAO.cs GetForbidDate", DateTime.MaxValue, () =>
             {
                 var time = SqlHelper.Scalar("SELECT \"登录时间\" FROM ls_managerlog WHERE \"登录名\" = @p0 AND \"密码验证\" = '禁用' " +
+                    "AND id > ifnull((SELECT max(id) FROM ls_managerlog WHERE \"登录名\" = @p0 AND \"密码验证\" IN ('正确', '状态重置为正常')), 0) " +
                     "ORDER BY id DESC LIMIT 1", UserName);
                 return time == null ? DateTime.MaxValue : DateTime.Parse(time.ToString(), new Mg().Cu());
             });

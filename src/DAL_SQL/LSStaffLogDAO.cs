@@ -38,13 +38,14 @@ namespace LS.DAL_SQL
         }
 
         /// <summary>
-        /// 最近一次禁用的时间；没有禁用记录或无法读取时为 DateTime.MaxValue（不自动解禁）
+        /// 最近一次禁用的时间，该禁用须未被其后的正确登录或“状态重置为正常”结束；没有此记录或无法读取时为 DateTime.MaxValue（不自动解禁）
         /// </summary>
         public DateTime GetForbidDate(string StaffId)
         {
             return SqlHelper.Get("LSStaffLogDAO.cs GetForbidDate", DateTime.MaxValue, () =>
             {
                 var time = SqlHelper.Scalar("SELECT \"登录时间\" FROM ls_stafflog WHERE \"人员编号\" = @p0 AND \"密码验证\" = '禁用' " +
+                    "AND id > ifnull((SELECT max(id) FROM ls_stafflog WHERE \"人员编号\" = @p0 AND \"密码验证\" IN ('正确', '状态重置为正常')), 0) " +
                     "ORDER BY id DESC LIMIT 1", StaffId);
                 return time == null ? DateTime.MaxValue : DateTime.Parse(time.ToString(), new Mg().Cu());
             });

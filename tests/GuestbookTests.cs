@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Linq;
 using GARTATRO.BLL;
@@ -36,7 +37,8 @@ namespace GARTATRO.BLL.Tests
             Assert.Equal("刘备", row["name"]);
             Assert.Equal("办公室", row["department"]);
             Assert.Equal("你好", row["content"]);
-            Assert.NotEqual("", row["addtime"]);
+            Assert.IsType<DateTime>(row["addtime"]);
+            Assert.Equal(DBNull.Value, row["replytime"]);
             Assert.Equal("", row["reply"]);
             Assert.Empty(book.SelectGuestbook("99").Ds.Tables[0].Rows);
         }
@@ -52,7 +54,7 @@ namespace GARTATRO.BLL.Tests
             Assert.Equal("在个人设置中修改。", row["reply"]);
             Assert.Equal("管理员", row["managename"]);
             Assert.Equal("1234567890", row["manageid"]);
-            Assert.NotEqual("", row["replytime"]);
+            Assert.IsType<DateTime>(row["replytime"]);
             Assert.Equal("咨询：我的密码如何更改？", row["content"]);
         }
 

@@ -172,33 +172,38 @@ namespace GARTATRO.BLL.Tests
             Assert.Equal(new[] { "li" }, manager.SelectRankM("留言"));
         }
 
+        private static string Time(int Minute)
+        {
+            return new DateTime(2026, 1, 1).AddMinutes(Minute).ToString(new Mg().Cu());
+        }
+
         [Fact]
         public void SelectManagerLog_GivesPagesOf20NewestFirstWithTheTotal()
         {
-            for (var i = 1; i <= 25; i++) manager.InsManagerLog("admin", "t" + i, "", "正确");
+            for (var i = 1; i <= 25; i++) manager.InsManagerLog("admin", Time(i), "", "正确");
 
             var first = manager.SelectManagerLog(1);
             var last = manager.SelectManagerLog(9);
 
             Assert.Equal(25, first.DsRowsCount);
             Assert.Equal(20, first.Ds.Tables[0].Rows.Count);
-            Assert.Equal("t25", first.Ds.Tables[0].Rows[0]["登录时间"]);
-            Assert.Equal(new object[] { "t5", "t4", "t3", "t2", "t1" }, last.Ds.Tables[0].Rows.Cast<DataRow>().Select(row => row["登录时间"]));
+            Assert.Equal(new DateTime(2026, 1, 1, 0, 25, 0), first.Ds.Tables[0].Rows[0]["登录时间"]);
+            Assert.Equal(new[] { 5, 4, 3, 2, 1 }, last.Ds.Tables[0].Rows.Cast<DataRow>().Select(row => ((DateTime)row["登录时间"]).Minute));
         }
 
         [Fact]
         public void ClearManagerLog_KeepsTheNewestRowsOfThatManagerOnly()
         {
-            for (var i = 1; i <= 103; i++) manager.InsManagerLog("admin", "t" + i, "", "正确");
-            manager.InsManagerLog("zhang", "z1", "", "正确");
+            for (var i = 1; i <= 103; i++) manager.InsManagerLog("admin", Time(i), "", "正确");
+            manager.InsManagerLog("zhang", Time(0), "", "正确");
             manager.ClearManagerLog("zhang");
 
             Assert.Null(manager.ClearManagerLog("admin").StrException);
 
             Assert.Equal(100, pub.Rows("ls_managerlog", "登录名", "admin"));
-            Assert.False(pub.ExistValue("ls_managerlog", "登录时间", "t3"));
-            Assert.True(pub.ExistValue("ls_managerlog", "登录时间", "t4"));
-            Assert.True(pub.ExistValue("ls_managerlog", "登录时间", "z1"));
+            Assert.False(pub.ExistValue("ls_managerlog", "登录时间", Time(3)));
+            Assert.True(pub.ExistValue("ls_managerlog", "登录时间", Time(4)));
+            Assert.True(pub.ExistValue("ls_managerlog", "登录时间", Time(0)));
         }
     }
 }

@@ -1,6 +1,9 @@
+using System;
 using System.Data;
 using System.Linq;
 using GARTATRO.BLL;
+using LS.DAL;
+using LS.DAL_SQL;
 using Xunit;
 
 namespace GARTATRO.BLL.Tests
@@ -75,6 +78,17 @@ namespace GARTATRO.BLL.Tests
             Assert.Equal(new[] { "办1", "公告：系统开始测试" }, Titles(notice.Select(2, 2, "办公室")));
             Assert.Empty(Titles(notice.Select(3, 2, "办公室")));
             Assert.Equal(new[] { "所有2", "财1", "公告：系统开始测试" }, Titles(notice.Select(1, 10, "财务部")));
+        }
+
+        [Fact]
+        public void DtPage_PagesTheSelectedNoticesByTheirTimeOldestFirst()
+        {
+            SqlHelper.Execute("UPDATE ls_notice SET addtime = @p0", DateTime.Now.AddDays(-1).ToString(new Mg().Cu()));
+            notice.InsNotice("放假", "c", "办公室", "m", "M1", "否");
+            var notices = notice.Select(1, 10, "办公室");
+
+            Assert.Equal(new[] { "公告：系统开始测试" }, Titles(new LSPublic().DtPage(notices, "addtime", 1, 1)));
+            Assert.Equal(new[] { "放假" }, Titles(new LSPublic().DtPage(notices, "addtime", 2, 1)));
         }
 
         [Fact]

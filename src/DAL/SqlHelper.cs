@@ -112,6 +112,16 @@ namespace LS.DAL
                 var dt = new DataTable();
                 for (var i = 0; i < reader.FieldCount; i++)
                 {
+                    //声明为 DATETIME 的列：写入的文本按当前区域性解析为时间
+                    if (string.Equals(reader.GetDataTypeName(i), "DATETIME", StringComparison.OrdinalIgnoreCase))
+                    {
+                        dt.Columns.Add(reader.GetName(i), typeof(DateTime));
+                        foreach (var row in rows.Where(row => row[i] is string))
+                        {
+                            row[i] = DateTime.Parse((string)row[i], new Mg().Cu());
+                        }
+                        continue;
+                    }
                     var types = rows.Select(row => row[i]).Where(value => value != DBNull.Value).Select(value => value.GetType()).Distinct().ToList();
                     var text = types.Count != 1;
                     dt.Columns.Add(reader.GetName(i), text ? typeof(string) : types[0]);

@@ -18,7 +18,7 @@ namespace LS.DAL_SQL
         //异常日志
         public TransitInfo CreateTableException()
         {
-            return Create("CreateTableException", "ls_exception", "source TEXT, message TEXT, addtime TEXT");
+            return Create("CreateTableException", "ls_exception", "source TEXT, message TEXT, addtime DATETIME");
         }
 
         //常规设置：logerrnum 密码验证次数，stafflognum/managerlognum 日志保存数量，icstar/icend 附属单位IP段
@@ -36,15 +36,15 @@ namespace LS.DAL_SQL
         {
             return Create("CreateTableNotice", "ls_notice",
                 "title TEXT, content TEXT, department TEXT, noticemanages TEXT, managerid TEXT, noviceview TEXT, " +
-                "attachment TEXT DEFAULT '', addtime TEXT");
+                "attachment TEXT DEFAULT '', addtime DATETIME");
         }
 
         //留言板
         public TransitInfo CreateTableGuestBook()
         {
             return Create("CreateTableGuestBook", "ls_guestbook",
-                "\"人员编号\" TEXT, name TEXT, department TEXT, content TEXT, addtime TEXT, " +
-                "reply TEXT DEFAULT '', managename TEXT DEFAULT '', manageid TEXT DEFAULT '', replytime TEXT DEFAULT ''");
+                "\"人员编号\" TEXT, name TEXT, department TEXT, content TEXT, addtime DATETIME, " +
+                "reply TEXT DEFAULT '', managename TEXT DEFAULT '', manageid TEXT DEFAULT '', replytime DATETIME");
         }
 
         //人员：列名与导入表格的列名一致
@@ -87,7 +87,7 @@ namespace LS.DAL_SQL
         public TransitInfo CreateTableStaffLog()
         {
             return Create("CreateTableStaffLog", "ls_stafflog",
-                "\"人员编号\" TEXT, \"登录方式\" TEXT, \"姓名\" TEXT, \"登录时间\" TEXT, \"登录IP\" TEXT, \"密码验证\" TEXT");
+                "\"人员编号\" TEXT, \"登录方式\" TEXT, \"姓名\" TEXT, \"登录时间\" DATETIME, \"登录IP\" TEXT, \"密码验证\" TEXT");
         }
 
         //事件
@@ -166,7 +166,7 @@ namespace LS.DAL_SQL
         public TransitInfo CreateTableManagerLog()
         {
             return Create("CreateTableManagerLog", "ls_managerlog",
-                "\"登录名\" TEXT, \"登录时间\" TEXT, \"登录IP\" TEXT, \"密码验证\" TEXT");
+                "\"登录名\" TEXT, \"登录时间\" DATETIME, \"登录IP\" TEXT, \"密码验证\" TEXT");
         }
 
         //管理员权限，以登录名为键

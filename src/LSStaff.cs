@@ -15,6 +15,7 @@ namespace GARTATRO.BLL
         private readonly Mg mg = new Mg();
         private readonly LSStaffDAO staffDAO = new LSStaffDAO();
         private readonly LSStaffLogDAO stafflogDAO = new LSStaffLogDAO();
+        private readonly LSConfigStringDAO ConfigStringDAO = new LSConfigStringDAO();
         private TransitInfo trinfo = new TransitInfo();
         private DataSetInfo dsinfo = new DataSetInfo();
 
@@ -450,10 +451,10 @@ namespace GARTATRO.BLL
                 var T = dsinfo.Ds.Tables[0].Rows[0]["权限"].ToString().Trim();
                 var department = dsinfo.Ds.Tables[0].Rows[0]["所属机构"].ToString().Trim();
                 State = GetState(StaffId, State); //获取员工状态及处理
-                //密码比较
+                //密码比较：Psd 是存下的加盐散列
                 if (string.Equals(State, "正常", StringComparison.Ordinal))
                 {
-                    if (string.Equals(Psd, Password, StringComparison.Ordinal))
+                    if (ConfigStringDAO.CheckPsd(Psd, Password))
                     {
                         stafflogDAO.Ins(StaffId, "密码", StaffName, DateTime.Now.ToString(mg.Cu()), requesthost, "正确");
                         rel[0] = "0";

@@ -160,8 +160,9 @@ namespace GARTATRO.BLL
                     if (ip >= IcClientStar && ip <= IcClientEnd)
                         rel = true;
                 }
-                catch
+                catch (Exception Ex)
                 {
+                    Exlog.InsException("LSSystem.cs IsClient", Ex.Message);
                 }
 
             return rel;

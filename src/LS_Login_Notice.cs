@@ -88,10 +88,9 @@ namespace GARTATRO.BLL
         public datasetinfo selectnotice(int Record_Per_Page, int nPage, string strDepartment)
         {  
             dsinfo.nException = -1;
-            // The department string goes to the same selectrowscount(string) overload that
-            // selectnotice_Release uses with a manager id. The DAO decides how the value is
-            // matched.
-            transitinfo trinfo = noticeDAO.selectrowscount(strDepartment);//总记录
+            // The count is the department's, as in PageHtml, so that the page
+            // range matches the department query below.
+            transitinfo trinfo = noticeDAO.selectrowscount_department(strDepartment);//总记录
             if (trinfo.nException > 0)
             {
                 dsinfo.nException = 1;

@@ -123,6 +123,7 @@ namespace GARTATRO.BLL
         {
             // rowscount -1 marks the result as not refused. It is also the value returned when no
             // manager matches nid, in which case nothing is deleted.
+            trinfo = new Model.transitinfo();
             trinfo.rowscount = -1;
             Model.datasetinfo dsinfo = this.managerDAO.selectmanager(nid);
             if (dsinfo.nException > 0)
@@ -275,9 +276,10 @@ namespace GARTATRO.BLL
             {
                 string strPagehtml = "";
                 BLL.LS_Allowpaging all = new BLL.LS_Allowpaging();
-                // Only strHtml is copied from the paging result. On success, nException stays -1.
+                // strHtml and nException are copied from the paging result: -1 on success, 1 on failure.
                 Model.allowpaging manpaging = all.AllowpageList(tr.rowscount, nTotalToShow, nPage, strPageName, strPagehtml);
                 allinfo.strHtml = manpaging.strHtml;
+                allinfo.nException = manpaging.nException;
                 return allinfo;
             }
         }
@@ -337,7 +339,7 @@ namespace GARTATRO.BLL
                             }
                         }
                     }
-                    dsinfo = null;
+                    dsinfo = new Model.datasetinfo();
                     return trinfo;
                 }
             }

@@ -194,6 +194,10 @@ namespace GARTATRO.BLL
             if (trinfo.columnscount < 1)
             {
                 LS.Model.datasetinfo dempt = postPrivileges();
+                if (dempt.nException > 0)
+                {
+                    return dempt;
+                }
                 dempt = null;
             }
 

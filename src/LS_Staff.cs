@@ -507,7 +507,7 @@ namespace GARTATRO.BLL
                 }
             }
 
-            dsinfo=null;
+            dsinfo = new LS.Model.datasetinfo();
             return trinfo;
         }
         /// <summary>
@@ -957,6 +957,10 @@ namespace GARTATRO.BLL
                     if (key.Length == 6)
                     {
                         trinfo = staffDAO.update_loginpasswd(user, passwd);
+                        if (trinfo.nException > 0)
+                        {
+                            return trinfo;
+                        }
                         //重置 登陆日志
                         trinfo = stafflogDAO.updatestafflogzhuantai(dsinfo.ds.Tables[0].Rows[0]["证件号"].ToString().Trim());
                         trinfo.nException = -1;
@@ -967,6 +971,10 @@ namespace GARTATRO.BLL
                         if (DateTime.Today.ToString("yyyy-MM-dd") == dsinfo.ds.Tables[0].Rows[0]["重设密码"].ToString().Trim().Substring(0, 10))
                         {
                             trinfo = staffDAO.update_loginpasswd(user, passwd);
+                            if (trinfo.nException > 0)
+                            {
+                                return trinfo;
+                            }
                             //重置 登陆日志
                             trinfo = stafflogDAO.updatestafflogzhuantai(dsinfo.ds.Tables[0].Rows[0]["证件号"].ToString().Trim());
                             trinfo.nException = -1;

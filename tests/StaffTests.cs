@@ -93,9 +93,9 @@ namespace GARTATRO.BLL.Tests
             Assert.Equal("999", Only(staff.Select("所有", "所有", "所有", "离职")));
 
             Assert.Null(staff.UpStaffPsd("123", "newpass", "0").StrException);
-            Assert.Equal("newpass", staff.GetPsd("123"));
             Assert.Equal("0", staff.GetPsdTag("123"));
             Assert.Equal("密码重置", LastLog("123"));
+            Assert.Equal("0", staff.Login("123", "newpass", "")[0]);
             staff.UpStaffPsd("999", "x", "1");
             Assert.Empty(staff.SelectStaffLog("999").Ds.Tables[0].Rows);
 
@@ -119,8 +119,8 @@ namespace GARTATRO.BLL.Tests
             Assert.Equal("300", Only(staff.SelectCardId("c300")));
             Assert.Empty(staff.SelectCardId("").Ds.Tables[0].Rows);
             Assert.Equal(new[] { "123", "999", "300" }, staff.SelectStaffId());
-            Assert.Equal(new[] { "关羽", "财务部", "pw300", "13800000300", "" },
-                new[] { staff.GetStaffName("300"), staff.GetStaffDep("300"), staff.GetPsd("300"), staff.GetTel("300"), staff.GetPsdTag("300") });
+            Assert.Equal(new[] { "关羽", "财务部", "0", "13800000300", "" },
+                new[] { staff.GetStaffName("300"), staff.GetStaffDep("300"), staff.Login("300", "pw300", "")[0], staff.GetTel("300"), staff.GetPsdTag("300") });
 
             Assert.Equal("系统异常。", staff.GetStaffStaffId("123").StrException);
             Assert.Equal("系统异常。", staff.GetStaffA("guan").StrException);
@@ -175,6 +175,7 @@ namespace GARTATRO.BLL.Tests
         [Fact]
         public void Login_WithTheRightPassword_GivesTheStaffAndLogsIt()
         {
+            Assert.DoesNotContain("pass123", staff.GetPsd("123"));
             Assert.Equal(new[] { "0", "123", "张飞", "", "办公室", "" }, staff.Login("123", "pass123", "1.2.3.4"));
             var log = staff.SelectStaffLog("123").Ds.Tables[0].Rows[0];
             Assert.Equal(new[] { "密码", "正确", "1.2.3.4" }, new[] { log["登录方式"], log["密码验证"], log["登录IP"] }.Select(v => v.ToString()));
@@ -230,11 +231,11 @@ namespace GARTATRO.BLL.Tests
             Assert.Null(staff.UpdateForget("123", "8888").StrException);
             Assert.Equal("OK", staff.ForgetViewReset("123", "8888"));
             Assert.Equal("验证码不正确。", staff.ForgetViewReset("123", "1111", "bad").StrException);
-            Assert.Equal("pass123", staff.GetPsd("123"));
+            Assert.Equal("0", staff.Login("123", "pass123", "")[0]);
 
             Assert.Null(staff.ForgetViewReset("123", "8888", "newpw").StrException);
-            Assert.Equal("newpw", staff.GetPsd("123"));
             Assert.Equal("密码重置", LastLog("123"));
+            Assert.Equal("0", staff.Login("123", "newpw", "")[0]);
             Assert.Equal("重设密码失败", staff.ForgetViewReset("123", "8888"));
 
             staff.UpdateForget("999", "7777");
@@ -259,9 +260,10 @@ namespace GARTATRO.BLL.Tests
 
             Assert.Equal(4, pub.Rows("ls_staff"));
             var row = Row("ma");
-            Assert.Equal(new[] { "401", "马超", "财务部", "120000", "无", "正常", "在职" },
-                new[] { row["人员编号"], row["姓名"], row["所属机构"], row["密码"], row["岗位"], row["帐号状态"], row["在职状态"] }.Select(v => v.ToString()));
-            Assert.Equal("1234567", staff.GetPsd("402"));
+            Assert.Equal(new[] { "401", "马超", "财务部", "无", "正常", "在职" },
+                new[] { row["人员编号"], row["姓名"], row["所属机构"], row["岗位"], row["帐号状态"], row["在职状态"] }.Select(v => v.ToString()));
+            Assert.Equal("0", staff.Login("401", "120000", "")[0]);
+            Assert.Equal("0", staff.Login("402", "1234567", "")[0]);
 
             ds.Tables["all"].Columns.Remove("人员编号");
             Assert.NotNull(staff.InsStaff(ds).StrException);

@@ -62,6 +62,30 @@ namespace LS.DAL_SQL
             }
         }
 
+        /// <summary>
+        /// 人员密码的存储形式：PBKDF2（SHA256）加盐散列，“盐.散列”，各为 Base64
+        /// </summary>
+        public string HashPsd(string PassWord)
+        {
+            var salt = RandomNumberGenerator.GetBytes(16);
+            return Convert.ToBase64String(salt) + "." + Convert.ToBase64String(Pbkdf2(PassWord, salt));
+        }
+
+        /// <summary>
+        /// 密码与 HashPsd 存下的形式是否相符
+        /// </summary>
+        public bool CheckPsd(string Stored, string PassWord)
+        {
+            var part = Stored.Split('.');
+            return part.Length == 2 && CryptographicOperations.FixedTimeEquals(Convert.FromBase64String(part[1]),
+                Pbkdf2(PassWord, Convert.FromBase64String(part[0])));
+        }
+
+        private static byte[] Pbkdf2(string PassWord, byte[] Salt)
+        {
+            return Rfc2898DeriveBytes.Pbkdf2(PassWord, Salt, 100000, HashAlgorithmName.SHA256, 32);
+        }
+
         private static Aes Create(byte[] Key)
         {
             var aes = Aes.Create();

@@ -13,6 +13,9 @@ namespace LS.DAL_SQL
     /// </summary>
     public class LSStaffDAO
     {
+        //密码存为 HashPsd 的加盐散列，不存明文
+        private readonly LSConfigStringDAO ConfigStringDAO = new LSConfigStringDAO();
+
         //Staff 所指的人员
         private const string IsStaff = "@p0 <> '' AND @p0 IN (\"人员编号\", \"登录名\", \"智能卡\", \"电话\", \"邮箱\")";
 
@@ -36,7 +39,7 @@ namespace LS.DAL_SQL
             return SqlHelper.Run("LSStaffDAO.cs Ins",
                 "INSERT INTO ls_staff (\"人员编号\", \"登录名\", \"密码\", \"智能卡\", \"姓名\", \"所属机构\", \"岗位\", \"电话\", \"邮箱\", \"帐号状态\", \"在职状态\") " +
                 "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10)",
-                StaffId, LoginName, PassWord, Cardid, StaffName, Department, Post, Tel, Email, Zhuangtai, LoginSelect);
+                StaffId, LoginName, ConfigStringDAO.HashPsd(PassWord), Cardid, StaffName, Department, Post, Tel, Email, Zhuangtai, LoginSelect);
         }
 
         /// <summary>
@@ -63,7 +66,8 @@ namespace LS.DAL_SQL
                         cmd.Parameters.Clear();
                         for (var i = 0; i < columns.Count; i++)
                         {
-                            cmd.Parameters.AddWithValue("@p" + i, row[columns[i]].ToString().Trim());
+                            var value = row[columns[i]].ToString().Trim();
+                            cmd.Parameters.AddWithValue("@p" + i, columns[i].ColumnName == "密码" ? ConfigStringDAO.HashPsd(value) : value);
                         }
                         dsinfo.DsRowsCount += cmd.ExecuteNonQuery();
                     }
@@ -162,7 +166,7 @@ namespace LS.DAL_SQL
         public TransitInfo UpStaffPsd(string StaffId, string PassWord, string PsdTag)
         {
             return SqlHelper.Run("LSStaffDAO.cs UpStaffPsd",
-                "UPDATE ls_staff SET \"密码\" = @p1, \"重设密码\" = @p2 WHERE \"人员编号\" = @p0", StaffId, PassWord, PsdTag);
+                "UPDATE ls_staff SET \"密码\" = @p1, \"重设密码\" = @p2 WHERE \"人员编号\" = @p0", StaffId, ConfigStringDAO.HashPsd(PassWord), PsdTag);
         }
 
         /// <summary>

@@ -18,10 +18,9 @@ namespace GARTATRO.BLL
         //邮箱设置数据访问层接口实例化
         private readonly LSEmailDAO EmailDAO = new LSEmailDAO();
         /// <summary>
-        /// Every call returns this same instance; StrException is set on failure and is not cleared
-        /// here.
+        /// Each send starts a fresh result; StrException is set on failure.
         /// </summary>
-        private readonly TransitInfo trinfo = new TransitInfo();
+        private TransitInfo trinfo = new TransitInfo();
 
         //邮箱设置
         //邮箱设置查询
@@ -93,6 +92,7 @@ namespace GARTATRO.BLL
         /// <returns></returns>
         public TransitInfo ToEmail(string Email, string Title, string Body)
         {
+            trinfo = new TransitInfo();
             var ds = EmailDAO.SelectEmailSet();
 
             // The first six columns of the settings row, in the order the DAO selects them, must
@@ -119,10 +119,10 @@ namespace GARTATRO.BLL
             // and the exception detail is dropped.
             try
             {
-                var smtpClient = new SmtpClient //邮件的发送Stmp设置
+                using var smtpClient = new SmtpClient //邮件的发送Stmp设置
                 {
                     DeliveryMethod = SmtpDeliveryMethod.Network, //指定电子邮件发送方式
-                    EnableSsl = false, //指定SMTP服务器是否使用安全套接字层 (SSL) 加密连接
+                    EnableSsl = true, //指定SMTP服务器是否使用安全套接字层 (SSL) 加密连接
                     Host = ds.Rows[0]["smtpname"].ToString().Trim(), //指定用于发送电子邮件的SMTP服务器
                     Port = Convert
                         .ToInt32(ds.Rows[0]["smtpport"].ToString().Trim(), mg.Cu()) //指定用于发送电子邮件的端口 
@@ -131,7 +131,7 @@ namespace GARTATRO.BLL
 
                 smtpClient.Credentials = new NetworkCredential(ds.Rows[0]["username"].ToString().Trim(),
                     datapass);
-                var mailMessage = new MailMessage
+                using var mailMessage = new MailMessage
                 {
                     Priority = MailPriority.High,
                     From = new MailAddress(ds.Rows[0]["emailname"].ToString().Trim(),
@@ -162,6 +162,7 @@ namespace GARTATRO.BLL
         /// <returns></returns>
         public TransitInfo ToTestEmail()
         {
+            trinfo = new TransitInfo();
             var ds = EmailDAO.SelectEmailSet();
             // Eight columns are checked here, two more than for ordinary mail.
             for (var j = 0; j < 8; j++)
@@ -180,10 +181,10 @@ namespace GARTATRO.BLL
             }
             try
             {
-                var smtpClient = new SmtpClient //邮件的发送Stmp设置
+                using var smtpClient = new SmtpClient //邮件的发送Stmp设置
                 {
                     DeliveryMethod = SmtpDeliveryMethod.Network, //指定电子邮件发送方式
-                    EnableSsl = false, //指定SMTP服务器是否使用安全套接字层 (SSL) 加密连接
+                    EnableSsl = true, //指定SMTP服务器是否使用安全套接字层 (SSL) 加密连接
                     Host = ds.Rows[0]["smtpname"].ToString().Trim(), //指定用于发送电子邮件的SMTP服务器
                     Port = Convert
                         .ToInt32(ds.Rows[0]["smtpport"].ToString().Trim(), mg.Cu()) //指定用于发送电子邮件的端口 
@@ -191,7 +192,7 @@ namespace GARTATRO.BLL
                 //指定从此SMTP客户端发送的电子邮件的发送人和密码
                 smtpClient.Credentials = new NetworkCredential(ds.Rows[0]["username"].ToString().Trim(),
                     datapass);
-                var mailMessage = new MailMessage
+                using var mailMessage = new MailMessage
                 {
                     Priority = MailPriority.High,
                     From = new MailAddress(ds.Rows[0]["emailname"].ToString().Trim(),

@@ -258,11 +258,14 @@ namespace GARTATRO.BLL
                 return trinfo;
             }
 
-            // The notice result is not checked, so the guestbook insert runs even if this one
-            // fails.
-            NoticeDAO.InsNotice("公告：系统开始测试", "这是公告内容。",
+            // InsNotice gives the new notice's id, 0 when the insert fails.
+            if (NoticeDAO.InsNotice("公告：系统开始测试", "这是公告内容。",
                 "所有", "管理员", "1234567890", "是"
-                );
+                ) == 0)
+            {
+                trinfo.StrException = "添加样本公告失败。";
+                return trinfo;
+            }
 
 
             trinfo = GuestbookDAO.Ins("123", "张飞", "办公室", "咨询：我的密码如何更改？");

@@ -51,7 +51,7 @@ namespace GARTATRO.BLL
                 case ".emf": imgformat = ImageFormat.Emf; break;
                 case ".exif": imgformat = ImageFormat.Exif; break;
                 case ".gif": imgformat = ImageFormat.Gif; break;
-                case ".icon": imgformat = ImageFormat.Icon; break;
+                case ".ico": imgformat = ImageFormat.Icon; break;
                 case ".jpeg": imgformat = ImageFormat.Jpeg; break;
                 case ".jpg": imgformat = ImageFormat.Jpeg; break;
                 case ".png": imgformat = ImageFormat.Png; break;
@@ -331,7 +331,7 @@ namespace GARTATRO.BLL
 
             string finaloutput = (num % 1 == 0) ? "整" : ""; //如果是整数出现“xxx元整”
             string re = "";
-            long number = (long)(num * 100);  //原数字乘以100 没有小数
+            long number = (long)(Math.Abs(num) * 100);  //原数字的绝对值乘以100 没有小数
             int indx = 1;
             while (number != 0)
             {
@@ -346,7 +346,7 @@ namespace GARTATRO.BLL
                 re = re.Replace(cn[i], cm[i]);
                 expr = cn.Where(t => re.Contains(t)).FirstOrDefault();
             }
-            re = (re == "") ? "" : re + finaloutput;
+            re = (re == "") ? "" : (num < 0 ? "负" : "") + re + finaloutput; //负数（如退款）前加“负”
             return re;
         }
         #endregion

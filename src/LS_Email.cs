@@ -65,13 +65,13 @@ namespace GARTATRO.BLL
                 try
                 {
                     byte[] b = configstringDAO.Decryppassting();
-                    SmtpClient smtpcl = new SmtpClient();
+                    using SmtpClient smtpcl = new SmtpClient();
                     smtpcl.DeliveryMethod = SmtpDeliveryMethod.Network;
-                    smtpcl.EnableSsl = false;
+                    smtpcl.EnableSsl = true;
                     smtpcl.Host = dsinfo.ds.Tables[0].Rows[0]["smtpname"].ToString().Trim();//指定发送邮件的smtp服务器
                     smtpcl.Port = Convert.ToInt32(dsinfo.ds.Tables[0].Rows[0]["smtpport"].ToString().Trim());//smtp端口
                     smtpcl.Credentials = new NetworkCredential(dsinfo.ds.Tables[0].Rows[0]["username"].ToString().Trim(), configstringDAO.DecryDatasting(dsinfo.ds.Tables[0].Rows[0]["passwd"].ToString(), b));//验证你发送的邮箱的用户名和密码
-                    MailMessage mailmsg = new MailMessage();
+                    using MailMessage mailmsg = new MailMessage();
                     
                     mailmsg.Priority = MailPriority.High;//设置优先级
                     mailmsg.From = new MailAddress(dsinfo.ds.Tables[0].Rows[0]["emailname"].ToString().Trim(), dsinfo.ds.Tables[0].Rows[0]["emailsign"].ToString().Trim(), System.Text.Encoding.GetEncoding(936));//发件人地址及署名

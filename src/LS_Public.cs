@@ -29,7 +29,7 @@ namespace GARTATRO.BLL
                     return ImageFormat.Exif;
                 case ".gif":
                     return ImageFormat.Gif;
-                case ".icon":
+                case ".ico":
                     return ImageFormat.Icon;
                 case ".jpg":
                     return ImageFormat.Jpeg;

@@ -2,7 +2,10 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -41,11 +44,16 @@ namespace GARTATRO.BLL.Tests
         {
             using (var smtp = new SmtpSink())
             {
+                //同一实例上先失败的发送不影响后面成功的发送
+                var email = new LSEmail();
+                Set(smtp.Port, Sign: "");
+                Assert.Equal("邮箱参数不全。", email.ToEmail("zhangfei@example.com", "会议通知", "").StrException);
                 //普通邮件不需要测试邮箱地址
                 Set(smtp.Port, TestEmail: "");
 
-                Assert.Null(new LSEmail().ToEmail("zhangfei@example.com", "会议通知", "<p>明天九点开会</p>").StrException);
+                Assert.Null(email.ToEmail("zhangfei@example.com", "会议通知", "<p>明天九点开会</p>").StrException);
 
+                Assert.True(smtp.Secure);
                 Assert.Contains("zhangfei@example.com", smtp.Recipient);
                 Assert.Equal("会议通知", Header(smtp.Message, "Subject"));
                 Assert.Contains("办公室", Header(smtp.Message, "From"));
@@ -126,16 +134,26 @@ namespace GARTATRO.BLL.Tests
     }
 
     /// <summary>
-    /// 127.0.0.1 上只收一封邮件的 SMTP 服务
+    /// 127.0.0.1 上只收一封邮件的 SMTP 服务，提供 STARTTLS（自签名证书，仅本服务期间被信任）
     /// </summary>
     internal sealed class SmtpSink : IDisposable
     {
         private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        private readonly X509Certificate2 cert;
         public string Recipient = "";
         public string Message = "";
+        public bool Secure;
 
         public SmtpSink()
         {
+            using (var rsa = RSA.Create(2048))
+            {
+                var request = new CertificateRequest("CN=127.0.0.1", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                cert = X509CertificateLoader.LoadPkcs12(request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1)).Export(X509ContentType.Pfx), null);
+            }
+#pragma warning disable SYSLIB0014
+            ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => certificate.GetCertHashString() == cert.GetCertHashString();
+#pragma warning restore SYSLIB0014
             listener.Start();
             Task.Run(Serve);
         }
@@ -146,14 +164,27 @@ namespace GARTATRO.BLL.Tests
         {
             using (var client = listener.AcceptTcpClient())
             {
-                var reader = new StreamReader(client.GetStream(), Encoding.Latin1);
-                var writer = new StreamWriter(client.GetStream(), Encoding.Latin1) { NewLine = "\r\n", AutoFlush = true };
+                Stream stream = client.GetStream();
+                var reader = new StreamReader(stream, Encoding.Latin1);
+                var writer = new StreamWriter(stream, Encoding.Latin1) { NewLine = "\r\n", AutoFlush = true };
                 writer.WriteLine("220 sink");
                 string line;
                 while ((line = reader.ReadLine()) != null)
                 {
                     var verb = line.Split(' ')[0].ToUpperInvariant();
-                    if (verb == "DATA")
+                    if (verb == "EHLO") writer.WriteLine("250-sink");
+                    else if (verb == "STARTTLS")
+                    {
+                        writer.WriteLine("220 go on");
+                        var ssl = new SslStream(stream);
+                        ssl.AuthenticateAsServer(cert);
+                        stream = ssl;
+                        reader = new StreamReader(stream, Encoding.Latin1);
+                        writer = new StreamWriter(stream, Encoding.Latin1) { NewLine = "\r\n", AutoFlush = true };
+                        Secure = true;
+                        continue;
+                    }
+                    else if (verb == "DATA")
                     {
                         writer.WriteLine("354 go on");
                         var data = new StringBuilder();
@@ -167,13 +198,16 @@ namespace GARTATRO.BLL.Tests
                         writer.WriteLine("221 bye");
                         return;
                     }
-                    writer.WriteLine("250 ok");
+                    writer.WriteLine(verb == "EHLO" && !Secure ? "250 STARTTLS" : "250 ok");
                 }
             }
         }
 
         public void Dispose()
         {
+#pragma warning disable SYSLIB0014
+            ServicePointManager.ServerCertificateValidationCallback = null;
+#pragma warning restore SYSLIB0014
             listener.Stop();
         }
     }

@@ -191,12 +191,11 @@ namespace GARTATRO.BLL
                     {
                         if (!string.IsNullOrWhiteSpace(Dsinfo.Ds.Tables["all"].Rows[i]["电话"].ToString()))
                         {
-                            // Eleven consecutive digits anywhere in the value are enough.
-                            // Otherwise the whole value must be 7 to 8 digits, optionally with a 3
-                            // or 4 digit area code and a 1 to 4 digit extension, such as
+                            // The whole value must be 11 digits, or 7 to 8 digits, optionally with
+                            // a 3 or 4 digit area code and a 1 to 4 digit extension, such as
                             // 010-12345678-123.
                             if (!Regex.IsMatch(Dsinfo.Ds.Tables["all"].Rows[i]["电话"].ToString().Trim(),
-                                    @"(\d{11})|^((\d{7,8})|(\d{4}|\d{3})-(\d{7,8})|(\d{4}|\d{3})-(\d{7,8})-(\d{4}|\d{3}|\d{2}|\d{1})|(\d{7,8})-(\d{4}|\d{3}|\d{2}|\d{1}))$"))
+                                    @"^((\d{11})|(\d{7,8})|(\d{4}|\d{3})-(\d{7,8})|(\d{4}|\d{3})-(\d{7,8})-(\d{4}|\d{3}|\d{2}|\d{1})|(\d{7,8})-(\d{4}|\d{3}|\d{2}|\d{1}))$"))
                             {
                                 Dsinfo.StrStaffNum = "notel";
                                 Dsinfo.DsRowsCount = i + 1;
@@ -212,10 +211,10 @@ namespace GARTATRO.BLL
                     {
                         if (!string.IsNullOrWhiteSpace(Dsinfo.Ds.Tables["all"].Rows[i]["邮箱"].ToString()))
                         {
-                            // Must contain an address-like match and be at most 100 characters
-                            // after trimming.
+                            // Must be an address as a whole and be at most 100 characters after
+                            // trimming.
                             if (!Regex.IsMatch(Dsinfo.Ds.Tables["all"].Rows[i]["邮箱"].ToString().Trim(),
-                                    @"\w+([-+.]\w+)*@\w+([-.]\w+)*.[a-zA-Z0-9]{2,7}") || Dsinfo.Ds.Tables["all"].Rows[i]["邮箱"].ToString().Trim().Length > 100)
+                                    @"^\w+([-+.]\w+)*@\w+([-.]\w+)*\.[a-zA-Z0-9]{2,7}$") || Dsinfo.Ds.Tables["all"].Rows[i]["邮箱"].ToString().Trim().Length > 100)
                             {
                                 Dsinfo.StrStaffNum = "noemail";
                                 Dsinfo.DsRowsCount = i + 1;

@@ -190,11 +190,12 @@ namespace GARTATRO.BLL
                         // numbers.
                         if (row == null) continue; //没有数据的行默认是null
                         var dataRow = data.NewRow();
-                        // Cells beyond the header width are ignored; missing cells stay DBNull.
-                        for (var j = row.FirstCellNum; j < cellCount; ++j)
+                        // Cells outside the header's columns are ignored; missing cells stay DBNull.
+                        // Table column 0 is the header's first cell, which need not be in column A.
+                        for (var j = firstRow.FirstCellNum; j < cellCount; ++j)
                         {
                             if (row.GetCell(j) != null)
-                                dataRow[j] = row.GetCell(j).ToString(); //同理，没有数据的单元格都默认是null
+                                dataRow[j - firstRow.FirstCellNum] = row.GetCell(j).ToString(); //同理，没有数据的单元格都默认是null
                         }
                         data.Rows.Add(dataRow);
                     }

@@ -49,7 +49,7 @@ namespace GARTATRO.BLL
             return trinfo;
         }
 
-        public void WriteExample(DataSet Ds, string FilePath, string Department)
+        public TransitInfo WriteExample(DataSet Ds, string FilePath, string Department)
         {
             if (File.Exists(FilePath)) File.Delete(FilePath);
 
@@ -66,6 +66,7 @@ namespace GARTATRO.BLL
                 dsinfo = staffDAO.GetStaff();
             else
                 dsinfo = staffDAO.GetStaffDepartment(Department);
+            if (dsinfo.StrException != null) return new TransitInfo { StrException = dsinfo.StrException };
 
 
             if (dsinfo.Ds.Tables[0].Rows.Count > 0)
@@ -90,7 +91,7 @@ namespace GARTATRO.BLL
 
             Ds.Tables.Clear();
             Ds.Tables.Add(dt);
-            WriteExcel(Ds, FilePath);
+            return WriteExcel(Ds, FilePath);
         }
     }
 }

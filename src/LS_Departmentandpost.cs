@@ -218,7 +218,7 @@ namespace GARTATRO.BLL
                         if (dsinfo.ds.Tables["all"].Rows[i]["电话"].ToString().Trim() != "")
                         {
                             // 电话正则表达式
-                            if (!System.Text.RegularExpressions.Regex.IsMatch(dsinfo.ds.Tables["all"].Rows[i]["电话"].ToString().Trim(), @"(\d{11})|^((\d{7,8})|(\d{4}|\d{3})-(\d{7,8})|(\d{4}|\d{3})-(\d{7,8})-(\d{4}|\d{3}|\d{2}|\d{1})|(\d{7,8})-(\d{4}|\d{3}|\d{2}|\d{1}))$"))
+                            if (!System.Text.RegularExpressions.Regex.IsMatch(dsinfo.ds.Tables["all"].Rows[i]["电话"].ToString().Trim(), @"^((\d{11})|(\d{7,8})|(\d{4}|\d{3})-(\d{7,8})|(\d{4}|\d{3})-(\d{7,8})-(\d{4}|\d{3}|\d{2}|\d{1})|(\d{7,8})-(\d{4}|\d{3}|\d{2}|\d{1}))$"))
                             {
                                 dsinfo.strstaffnum = "notel";
                                 dsinfo.dsrowscount = i + 1;		//错误行
@@ -235,7 +235,7 @@ namespace GARTATRO.BLL
                     {
                         if (dsinfo.ds.Tables["all"].Rows[i]["邮箱"].ToString().Trim() != "")
                         {
-                            if (!System.Text.RegularExpressions.Regex.IsMatch(dsinfo.ds.Tables["all"].Rows[i]["邮箱"].ToString().Trim(), @"\w+([-+.]\w+)*@\w+([-.]\w+)*.[a-zA-Z0-9]{2,7}") || dsinfo.ds.Tables["all"].Rows[i]["邮箱"].ToString().Trim().Length > 100)
+                            if (!System.Text.RegularExpressions.Regex.IsMatch(dsinfo.ds.Tables["all"].Rows[i]["邮箱"].ToString().Trim(), @"^\w+([-+.]\w+)*@\w+([-.]\w+)*\.[a-zA-Z0-9]{2,7}$") || dsinfo.ds.Tables["all"].Rows[i]["邮箱"].ToString().Trim().Length > 100)
                             {
                                 dsinfo.strstaffnum = "noemail";
                                 dsinfo.dsrowscount = i + 1;		//错误行
@@ -309,9 +309,8 @@ namespace GARTATRO.BLL
                         bu = dtDepartment.Rows[i]["部门"].ToString();
                         gang = dtDepartment.Rows[i]["岗位"].ToString();
 
-                        // Comparison starts two rows above i, so the row directly above row i is
-                        // never compared with it.
-                        j = i - 2;
+                        // Comparison starts at the row directly above row i.
+                        j = i - 1;
                         for (k = j; k >= 0; k--)
                         {
                             if (dtDepartment.Rows[k]["部门"].ToString() == bu && dtDepartment.Rows[k]["岗位"].ToString() == gang)
@@ -332,7 +331,7 @@ namespace GARTATRO.BLL
                     {
                         bu = dtDepartment.Rows[i]["部门"].ToString();
 
-                        j = i - 2;
+                        j = i - 1;
                         for (k = j; k >= 0; k--)
                         {
                             if (dtDepartment.Rows[k]["部门"].ToString() == bu)
@@ -353,7 +352,7 @@ namespace GARTATRO.BLL
                     {
                         gang = dtDepartment.Rows[i]["岗位"].ToString();
 
-                        j = i - 2;
+                        j = i - 1;
                         for (k = j; k >= 0; k--)
                         {
                             if (dtDepartment.Rows[k]["岗位"].ToString() == gang)
@@ -377,8 +376,8 @@ namespace GARTATRO.BLL
 
         /// <summary>
         /// Inserts each department and post in "depart" that is not there yet, and stops at the
-        /// first database error. Names that already exist are skipped and are not treated as
-        /// errors.
+        /// first database error. Names that already exist, and empty posts, are skipped and are not
+        /// treated as errors.
         /// </summary>
         public transitinfo UpdateDepartmentAndPost(DataSet ds)
         {
@@ -399,7 +398,7 @@ namespace GARTATRO.BLL
                         }
                     }
                     //岗位
-                    if (ds.Tables["depart"].Columns.Contains("岗位"))
+                    if (ds.Tables["depart"].Columns.Contains("岗位") && ds.Tables["depart"].Rows[k]["岗位"].ToString().Trim() != "")
                     {
                         trinfo = inspost(ds.Tables["depart"].Rows[k]["岗位"].ToString());
                         if (trinfo.nException > 0)

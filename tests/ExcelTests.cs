@@ -2,6 +2,7 @@ using System.Data;
 using System.IO;
 using System.IO.Compression;
 using GARTATRO.BLL;
+using NPOI.XSSF.UserModel;
 using Xunit;
 
 namespace GARTATRO.BLL.Tests
@@ -81,6 +82,32 @@ namespace GARTATRO.BLL.Tests
                 var dt = helper.ExcelToDataTable(true).Ds.Tables[0];
                 Assert.Single(dt.Rows);
                 Assert.Equal("张飞", dt.Rows[0]["姓名"]);
+            }
+        }
+
+        [Fact]
+        public void Workbook_WhoseHeaderStartsInColumnB_ReadsItsColumns()
+        {
+            var file = TempFile("colb.xlsx");
+            var workbook = new XSSFWorkbook();
+            var sheet = workbook.CreateSheet("sheet1");
+            var cells = new[] { new[] { "人员编号", "姓名" }, new[] { "123", "张飞" } };
+            for (var i = 0; i < cells.Length; i++)
+            {
+                var row = sheet.CreateRow(i);
+                row.CreateCell(1).SetCellValue(cells[i][0]);
+                row.CreateCell(2).SetCellValue(cells[i][1]);
+            }
+            using (var fs = File.Create(file))
+            {
+                workbook.Write(fs);
+            }
+
+            using (var helper = new LSExcelHelper(file))
+            {
+                var read = helper.ExcelToDataTable(true);
+                Assert.Null(read.StrException);
+                Assert.Equal("张飞", Assert.Single(read.Ds.Tables[0].AsEnumerable())["姓名"]);
             }
         }
 

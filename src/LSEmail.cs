@@ -1,6 +1,7 @@
 using LS.DAL_SQL;
 using LS.Model;
 using System;
+using System.Globalization;
 using System.Data;
 using System.Net;
 using System.Net.Mail;
@@ -13,8 +14,6 @@ namespace GARTATRO.BLL
     {
         //加密字符串数据访问层接口实例化
         private readonly LSConfigStringDAO ConfigstringDAO = new LSConfigStringDAO();
-        //杂项操作实例化
-        private readonly Mg mg = new Mg();
         //邮箱设置数据访问层接口实例化
         private readonly LSEmailDAO EmailDAO = new LSEmailDAO();
         /// <summary>
@@ -125,7 +124,7 @@ namespace GARTATRO.BLL
                     EnableSsl = true, //指定SMTP服务器是否使用安全套接字层 (SSL) 加密连接
                     Host = ds.Rows[0]["smtpname"].ToString().Trim(), //指定用于发送电子邮件的SMTP服务器
                     Port = Convert
-                        .ToInt32(ds.Rows[0]["smtpport"].ToString().Trim(), mg.Cu()) //指定用于发送电子邮件的端口 
+                        .ToInt32(ds.Rows[0]["smtpport"].ToString().Trim(), CultureInfo.CurrentCulture) //指定用于发送电子邮件的端口 
                 };
                 //指定从此SMTP客户端发送的电子邮件的发送人和密码
 
@@ -187,7 +186,7 @@ namespace GARTATRO.BLL
                     EnableSsl = true, //指定SMTP服务器是否使用安全套接字层 (SSL) 加密连接
                     Host = ds.Rows[0]["smtpname"].ToString().Trim(), //指定用于发送电子邮件的SMTP服务器
                     Port = Convert
-                        .ToInt32(ds.Rows[0]["smtpport"].ToString().Trim(), mg.Cu()) //指定用于发送电子邮件的端口 
+                        .ToInt32(ds.Rows[0]["smtpport"].ToString().Trim(), CultureInfo.CurrentCulture) //指定用于发送电子邮件的端口 
                 };
                 //指定从此SMTP客户端发送的电子邮件的发送人和密码
                 smtpClient.Credentials = new NetworkCredential(ds.Rows[0]["username"].ToString().Trim(),

@@ -4,6 +4,7 @@ using System.Data;
 using LS.Model;
 using LS.DAL_SQL;
 using System;
+using System.Globalization;
 
 namespace GARTATRO.BLL
 {
@@ -11,7 +12,6 @@ namespace GARTATRO.BLL
     {
         private readonly LSPublicClassDAO publicclassDAO = new LSPublicClassDAO();
         private readonly LSInformationDAO informationDAO = new LSInformationDAO();
-        private readonly Mg mg = new Mg();
         private readonly LSManagerLogDAO managerlogDAO = new LSManagerLogDAO();
         private readonly LSManagersDAO managerDAO = new LSManagersDAO();
         private DataSetInfo dsinfo = new DataSetInfo();
@@ -52,7 +52,7 @@ namespace GARTATRO.BLL
                         if ((string.Equals(indexpassword, Password, StringComparison.Ordinal)))
                         {
                             //验证成功
-                            managerlogDAO.InsManagerLog(UserName, System.DateTime.Now.ToString(mg.Cu()), RequestHost, "正确");//登录日志入库
+                            managerlogDAO.InsManagerLog(UserName, System.DateTime.Now.ToString(CultureInfo.CurrentCulture), RequestHost, "正确");//登录日志入库
                             arrstring[0] ="0";
                             arrstring[1] = indexname;
                             arrstring[2] = zhengjian;
@@ -61,7 +61,7 @@ namespace GARTATRO.BLL
                         else
                         {
                             //密码错误
-                            managerlogDAO.InsManagerLog(UserName, System.DateTime.Now.ToString(mg.Cu()), RequestHost, "错误");//登录日志入库
+                            managerlogDAO.InsManagerLog(UserName, System.DateTime.Now.ToString(CultureInfo.CurrentCulture), RequestHost, "错误");//登录日志入库
                             int maxnum = informationDAO.LogNum();//获取常规设置密码验证次数的配置
                             dsinfo = managerlogDAO.SelectManagerlog(UserName);
                             int indexi = dsinfo.Ds.Tables[0].Rows.Count;
@@ -82,7 +82,7 @@ namespace GARTATRO.BLL
                             {
                                 arrstring[0]= "3";
                                 trinfo = managerDAO.UpdateState(UserName, "禁用");
-                                managerlogDAO.InsManagerLog(UserName, System.DateTime.Now.ToString(mg.Cu()), RequestHost, "禁用");//登录日志入库
+                                managerlogDAO.InsManagerLog(UserName, System.DateTime.Now.ToString(CultureInfo.CurrentCulture), RequestHost, "禁用");//登录日志入库
                             }
                         }
                     }
@@ -116,7 +116,7 @@ namespace GARTATRO.BLL
                 {
                     State = "正常";
                     managerDAO.UpdateState(UserName, State);
-                    managerlogDAO.InsManagerLog(UserName, System.DateTime.Now.ToString(mg.Cu()), "", "状态重置为正常");//登录日志入库
+                    managerlogDAO.InsManagerLog(UserName, System.DateTime.Now.ToString(CultureInfo.CurrentCulture), "", "状态重置为正常");//登录日志入库
                 }
 
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -17,7 +18,6 @@ namespace GARTATRO.BLL
     public class LSPublic
     {
 
-        private readonly Mg mg = new Mg();
 
         private TransitInfo trinfo = new TransitInfo();
 
@@ -72,7 +72,7 @@ namespace GARTATRO.BLL
             int t = FileName.LastIndexOf(@".");
             if (t >= 0)
             {
-                string fileext = FileName.Substring(t).ToLower(mg.Cu());
+                string fileext = FileName.Substring(t).ToLower(CultureInfo.CurrentCulture);
                 if (fileext == ".txt" || fileext == ".doc" || fileext == ".docx" || fileext == ".xls" || fileext == ".xlsx" || fileext == ".ppt" || fileext == ".pptx" || fileext == ".pdf" || fileext == ".jpg" || fileext == ".gif" || fileext == ".png")
                 {
                     result = true;
@@ -108,10 +108,10 @@ namespace GARTATRO.BLL
                 {
                     long num = 0;
                     string[] arrip = IP.Split('.');
-                    num = Convert.ToInt64(arrip[0], mg.Cu()) * 1000000000 + Convert.ToInt64(arrip[1], mg.Cu()) * 1000000 + Convert.ToInt64(arrip[2], mg.Cu()) * 1000 + Convert.ToInt32(arrip[3], mg.Cu());
+                    num = Convert.ToInt64(arrip[0], CultureInfo.CurrentCulture) * 1000000000 + Convert.ToInt64(arrip[1], CultureInfo.CurrentCulture) * 1000000 + Convert.ToInt64(arrip[2], CultureInfo.CurrentCulture) * 1000 + Convert.ToInt32(arrip[3], CultureInfo.CurrentCulture);
                     for (int i = 0; i < Dt.Rows.Count; i++)
                     {
-                        if (num >= Convert.ToInt64(Dt.Rows[i]["ipstar"].ToString(), mg.Cu()) && num <= Convert.ToInt64(Dt.Rows[i]["ipend"].ToString(), mg.Cu()))
+                        if (num >= Convert.ToInt64(Dt.Rows[i]["ipstar"].ToString(), CultureInfo.CurrentCulture) && num <= Convert.ToInt64(Dt.Rows[i]["ipend"].ToString(), CultureInfo.CurrentCulture))
                         {
                             result = true;
                             break;
@@ -483,7 +483,7 @@ namespace GARTATRO.BLL
                     }
                     sb.Append("</a> ");
                 }
-                allowpage = Convert.ToString(sb, mg.Cu());
+                allowpage = Convert.ToString(sb, CultureInfo.CurrentCulture);
                 if (pageCount > 5 && Page > 3)
                 {
                     allowpage = "<a href =" + PageName + "?" + Conditions + "Record_Per_Page=" + RecordPerPage.ToString() + "&page=1>[1]</a> ... " + allowpage;

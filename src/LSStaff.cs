@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using LS.DAL_SQL;
 using LS.Model;
@@ -12,7 +13,6 @@ namespace GARTATRO.BLL
 
         private readonly LSPublicClassDAO publicclassDAO = new LSPublicClassDAO();
         private readonly LSInformationDAO InformationDAO = new LSInformationDAO();
-        private readonly Mg mg = new Mg();
         private readonly LSStaffDAO staffDAO = new LSStaffDAO();
         private readonly LSStaffLogDAO stafflogDAO = new LSStaffLogDAO();
         private readonly LSConfigStringDAO ConfigStringDAO = new LSConfigStringDAO();
@@ -428,7 +428,7 @@ namespace GARTATRO.BLL
         /// <param name="LoginIp"></param>
         public void Ins(string LoginId, string LoginType, string Name, string LoginIp)
         {
-            stafflogDAO.Ins(LoginId, LoginType, Name, DateTime.Now.ToString(mg.Cu()), LoginIp, "正确");
+            stafflogDAO.Ins(LoginId, LoginType, Name, DateTime.Now.ToString(CultureInfo.CurrentCulture), LoginIp, "正确");
         }
 
         /// <summary>
@@ -456,7 +456,7 @@ namespace GARTATRO.BLL
                 {
                     if (ConfigStringDAO.CheckPsd(Psd, Password))
                     {
-                        stafflogDAO.Ins(StaffId, "密码", StaffName, DateTime.Now.ToString(mg.Cu()), requesthost, "正确");
+                        stafflogDAO.Ins(StaffId, "密码", StaffName, DateTime.Now.ToString(CultureInfo.CurrentCulture), requesthost, "正确");
                         rel[0] = "0";
                         rel[1] = StaffId;
                         rel[2] = StaffName;
@@ -616,7 +616,7 @@ namespace GARTATRO.BLL
                 var t = tag.Split('|');
                 if (t.Length == 2)
                 {
-                    if ((DateTime.Now - Convert.ToDateTime(t[1], mg.Cu())).TotalSeconds > 600)
+                    if ((DateTime.Now - Convert.ToDateTime(t[1], CultureInfo.CurrentCulture)).TotalSeconds > 600)
                         rel = "验证码超时，请重新获取。";
                     else if (t[0] == Key) rel = "OK";
                     else rel = "验证码不正确。";
@@ -652,7 +652,7 @@ namespace GARTATRO.BLL
                 trinfo = staffDAO.UpStaffPsd(User, Passwd, string.Empty);
                 if (trinfo.StrException != null) return trinfo;
                 //保存系统密码修改日志
-                trinfo = stafflogDAO.Ins(User, "系统", "", DateTime.Now.ToString(mg.Cu()), "", "密码重置");
+                trinfo = stafflogDAO.Ins(User, "系统", "", DateTime.Now.ToString(CultureInfo.CurrentCulture), "", "密码重置");
             }
             else
             {
@@ -686,7 +686,7 @@ namespace GARTATRO.BLL
                 {
                     do
                     {
-                        max = (Convert.ToInt32(max, mg.Cu()) + 1).ToString();
+                        max = (Convert.ToInt32(max, CultureInfo.CurrentCulture) + 1).ToString();
                     } while (publicclassDAO.ExistValue("ls_staff", "人员编号", max));
                 }
                 catch

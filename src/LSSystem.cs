@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using LS.DAL_SQL;
 using LS.Model;
@@ -7,7 +8,6 @@ namespace GARTATRO.BLL
 {
     public class LSSystem
     {
-        private readonly Mg mg = new Mg();
         private readonly LSInformationDAO informationDAO = new LSInformationDAO();
         private TransitInfo trinfo = new TransitInfo();
         private DataSetInfo dsinfo = new DataSetInfo();
@@ -152,8 +152,8 @@ namespace GARTATRO.BLL
                 {
                     long ip = 0;
                     var str = IP.Split('.');
-                    ip = Convert.ToInt64(str[0], mg.Cu()) * 1000000000 + Convert.ToInt64(str[1], mg.Cu()) * 1000000 +
-                         Convert.ToInt64(str[2], mg.Cu()) * 1000 + Convert.ToInt32(str[3], mg.Cu());
+                    ip = Convert.ToInt64(str[0], CultureInfo.CurrentCulture) * 1000000000 + Convert.ToInt64(str[1], CultureInfo.CurrentCulture) * 1000000 +
+                         Convert.ToInt64(str[2], CultureInfo.CurrentCulture) * 1000 + Convert.ToInt32(str[3], CultureInfo.CurrentCulture);
 
                     var IcClientStar = informationDAO.IcClientStar();
                     var IcClientEnd = informationDAO.IcClientEnd();

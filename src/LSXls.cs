@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Data;
 using System.IO;
 using LS.DAL_SQL;
@@ -8,7 +9,6 @@ namespace GARTATRO.BLL
 {
     public class LSXls
     {
-        private readonly Mg mg = new Mg();
         private readonly LSStaffDAO staffDAO = new LSStaffDAO();
         private DataSetInfo dsinfo = new DataSetInfo();
         private TransitInfo trinfo = new TransitInfo();
@@ -74,7 +74,7 @@ namespace GARTATRO.BLL
                 {
                     var r1 = dt.NewRow();
                     r1[0] = dsinfo.Ds.Tables[0].Rows[j]["人员编号"].ToString();
-                    for (var j1 = 0; j1 < Ds.Tables[0].Rows.Count; j1++) r1[j1 + 1] = (r.Next(100) * 100).ToString(mg.Cu());
+                    for (var j1 = 0; j1 < Ds.Tables[0].Rows.Count; j1++) r1[j1 + 1] = (r.Next(100) * 100).ToString(CultureInfo.CurrentCulture);
 
                     dt.Rows.Add(r1);
                 }
@@ -82,8 +82,8 @@ namespace GARTATRO.BLL
                 for (var j = 0; j < 10; j++)
                 {
                     var r1 = dt.NewRow();
-                    r1[0] = "100" + j.ToString(mg.Cu());
-                    for (var j1 = 0; j1 < Ds.Tables[0].Rows.Count; j1++) r1[j1 + 1] = (r.Next(100) * 100).ToString(mg.Cu());
+                    r1[0] = "100" + j.ToString(CultureInfo.CurrentCulture);
+                    for (var j1 = 0; j1 < Ds.Tables[0].Rows.Count; j1++) r1[j1 + 1] = (r.Next(100) * 100).ToString(CultureInfo.CurrentCulture);
 
                     dt.Rows.Add(r1);
                 }

@@ -1,9 +1,9 @@
 using System;
+using System.Globalization;
 using System.Data;
 using System.Linq;
 using GARTATRO.BLL;
 using LS.DAL;
-using LS.DAL_SQL;
 using Xunit;
 
 namespace GARTATRO.BLL.Tests
@@ -30,7 +30,7 @@ namespace GARTATRO.BLL.Tests
 
         private void ForbidAt(DateTime Time)
         {
-            SqlHelper.Execute("UPDATE ls_managerlog SET \"登录时间\" = @p0 WHERE \"密码验证\" = '禁用'", Time.ToString(new Mg().Cu()));
+            SqlHelper.Execute("UPDATE ls_managerlog SET \"登录时间\" = @p0 WHERE \"密码验证\" = '禁用'", Time.ToString(CultureInfo.CurrentCulture));
         }
 
         [Fact]
@@ -174,7 +174,7 @@ namespace GARTATRO.BLL.Tests
 
         private static string Time(int Minute)
         {
-            return new DateTime(2026, 1, 1).AddMinutes(Minute).ToString(new Mg().Cu());
+            return new DateTime(2026, 1, 1).AddMinutes(Minute).ToString(CultureInfo.CurrentCulture);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Data;
 using System.Linq;
 using GARTATRO.BLL;
@@ -83,7 +84,7 @@ namespace GARTATRO.BLL.Tests
         [Fact]
         public void DtPage_PagesTheSelectedNoticesByTheirTimeOldestFirst()
         {
-            SqlHelper.Execute("UPDATE ls_notice SET addtime = @p0", DateTime.Now.AddDays(-1).ToString(new Mg().Cu()));
+            SqlHelper.Execute("UPDATE ls_notice SET addtime = @p0", DateTime.Now.AddDays(-1).ToString(CultureInfo.CurrentCulture));
             notice.InsNotice("放假", "c", "办公室", "m", "M1", "否");
             var notices = notice.Select(1, 10, "办公室");
 

@@ -1,9 +1,9 @@
 using System;
+using System.Globalization;
 using System.Data;
 using System.Linq;
 using GARTATRO.BLL;
 using LS.DAL;
-using LS.DAL_SQL;
 using Xunit;
 
 namespace GARTATRO.BLL.Tests
@@ -240,7 +240,7 @@ namespace GARTATRO.BLL.Tests
 
             staff.UpdateForget("999", "7777");
             SqlHelper.Execute("UPDATE ls_staff SET \"重设密码\" = @p0 WHERE \"人员编号\" = '999'",
-                "7777|" + DateTime.Now.AddSeconds(-601).ToString(new Mg().Cu()));
+                "7777|" + DateTime.Now.AddSeconds(-601).ToString(CultureInfo.CurrentCulture));
             Assert.Equal("验证码超时，请重新获取。", staff.ForgetViewReset("999", "7777"));
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -43,12 +44,12 @@ namespace GARTATRO.BLL.Tests
         [Fact]
         public void UdateTime_StampsTheUpdateTime()
         {
-            SqlHelper.Execute("UPDATE ls_information SET updatetime = @p0", new DateTime(2020, 1, 2).ToString(new Mg().Cu()));
+            SqlHelper.Execute("UPDATE ls_information SET updatetime = @p0", new DateTime(2020, 1, 2).ToString(CultureInfo.CurrentCulture));
             var before = DateTime.Now.AddSeconds(-1);
 
             sys.UdateTime();
 
-            var time = DateTime.Parse(sys.SelectUpdateTime(), new Mg().Cu());
+            var time = DateTime.Parse(sys.SelectUpdateTime(), CultureInfo.CurrentCulture);
             Assert.InRange(time, before, DateTime.Now);
         }
 

@@ -118,7 +118,7 @@ namespace LS.DAL
                         dt.Columns.Add(reader.GetName(i), typeof(DateTime));
                         foreach (var row in rows.Where(row => row[i] is string))
                         {
-                            row[i] = DateTime.Parse((string)row[i], new Mg().Cu());
+                            row[i] = DateTime.Parse((string)row[i], CultureInfo.CurrentCulture);
                         }
                         continue;
                     }

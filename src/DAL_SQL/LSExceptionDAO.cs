@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using LS.DAL;
 using LS.Model;
 
@@ -19,7 +20,7 @@ namespace LS.DAL_SQL
             try
             {
                 SqlHelper.Execute("INSERT INTO ls_exception (source, message, addtime) VALUES (@p0, @p1, @p2)",
-                    Source, Message, DateTime.Now.ToString(new Mg().Cu()));
+                    Source, Message, DateTime.Now.ToString(CultureInfo.CurrentCulture));
             }
             catch
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using LS.DAL;
 using LS.Model;
 
@@ -52,7 +53,7 @@ namespace LS.DAL_SQL
         {
             return SqlHelper.Run("LSGuestBookDAO.cs Up",
                 "UPDATE ls_guestbook SET reply = @p1, managename = @p2, manageid = @p3, replytime = @p4 WHERE id = @p0",
-                Id, Content, ManageName, ManageId, DateTime.Now.ToString(new Mg().Cu()));
+                Id, Content, ManageName, ManageId, DateTime.Now.ToString(CultureInfo.CurrentCulture));
         }
 
         /// <summary>
@@ -62,7 +63,7 @@ namespace LS.DAL_SQL
         {
             return SqlHelper.Run("LSGuestBookDAO.cs Ins",
                 "INSERT INTO ls_guestbook (\"人员编号\", name, department, content, addtime) VALUES (@p0, @p1, @p2, @p3, @p4)",
-                StaffId, Name, Department, Neirong, DateTime.Now.ToString(new Mg().Cu()));
+                StaffId, Name, Department, Neirong, DateTime.Now.ToString(CultureInfo.CurrentCulture));
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using LS.DAL;
@@ -95,7 +96,7 @@ namespace LS.DAL_SQL
         public TransitInfo UdateTime()
         {
             return SqlHelper.Run("LSInformationDAO.cs UdateTime", "UPDATE ls_information SET updatetime = @p0",
-                DateTime.Now.ToString(new Mg().Cu()));
+                DateTime.Now.ToString(CultureInfo.CurrentCulture));
         }
 
         /// <summary>
@@ -130,7 +131,7 @@ namespace LS.DAL_SQL
         {
             var str = Ip.Split('.');
             if (str.Length != 4) throw new FormatException("IP 地址格式不正确：" + Ip);
-            return str.Aggregate(0L, (ip, part) => ip * 1000 + byte.Parse(part, new Mg().Cu()));
+            return str.Aggregate(0L, (ip, part) => ip * 1000 + byte.Parse(part, CultureInfo.CurrentCulture));
         }
 
         /// <summary>
@@ -152,7 +153,7 @@ namespace LS.DAL_SQL
         private static long Ic(string Method, string Column, long Fail)
         {
             var value = Text(Method, Column);
-            return value == string.Empty ? Fail : SqlHelper.Get("LSInformationDAO.cs " + Method, Fail, () => Convert.ToInt64(value, new Mg().Cu()));
+            return value == string.Empty ? Fail : SqlHelper.Get("LSInformationDAO.cs " + Method, Fail, () => Convert.ToInt64(value, CultureInfo.CurrentCulture));
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using LS.DAL;
 using LS.Model;
 
@@ -180,7 +181,7 @@ namespace LS.DAL_SQL
         {
             return SqlHelper.Run("LSInstallDAO.cs InsInformation",
                 "INSERT INTO ls_information (defaultstyle, updatetime, directory) VALUES ('default', @p0, '/')",
-                DateTime.Now.ToString(new Mg().Cu()));
+                DateTime.Now.ToString(CultureInfo.CurrentCulture));
         }
 
         //默认管理员 admin

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using LS.DAL;
 using LS.Model;
 
@@ -49,7 +50,7 @@ namespace LS.DAL_SQL
                 var time = SqlHelper.Scalar("SELECT \"登录时间\" FROM ls_managerlog WHERE \"登录名\" = @p0 AND \"密码验证\" = '禁用' " +
                     "AND id > ifnull((SELECT max(id) FROM ls_managerlog WHERE \"登录名\" = @p0 AND \"密码验证\" IN ('正确', '状态重置为正常')), 0) " +
                     "ORDER BY id DESC LIMIT 1", UserName);
-                return time == null ? DateTime.MaxValue : DateTime.Parse(time.ToString(), new Mg().Cu());
+                return time == null ? DateTime.MaxValue : DateTime.Parse(time.ToString(), CultureInfo.CurrentCulture);
             });
         }
 
@@ -61,7 +62,7 @@ namespace LS.DAL_SQL
             return SqlHelper.Run("LSManagerLogDAO.cs UpdateManagerlog",
                 "INSERT INTO ls_managerlog (\"登录名\", \"登录时间\", \"登录IP\", \"密码验证\") SELECT @p0, @p1, '', '错误次数重置' " +
                 "WHERE (SELECT \"密码验证\" FROM ls_managerlog WHERE \"登录名\" = @p0 ORDER BY id DESC LIMIT 1) = '错误'",
-                LoginName, DateTime.Now.ToString(new Mg().Cu()));
+                LoginName, DateTime.Now.ToString(CultureInfo.CurrentCulture));
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Data;
 using LS.DAL;
 using LS.Model;
@@ -57,7 +58,7 @@ namespace LS.DAL_SQL
             return SqlHelper.Get("LSNoticeDAO.cs InsNotice", 0, () => Convert.ToInt32(SqlHelper.Scalar(
                 "INSERT INTO ls_notice (title, content, department, noticemanages, managerid, noviceview, addtime) " +
                 "VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6) RETURNING id",
-                NoticeTitle, NoticeContent, Department, NoticeManages, ManagerId, NoviceView, DateTime.Now.ToString(new Mg().Cu()))));
+                NoticeTitle, NoticeContent, Department, NoticeManages, ManagerId, NoviceView, DateTime.Now.ToString(CultureInfo.CurrentCulture))));
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Data;
 using System.Linq;
 using LS.DAL;
@@ -175,7 +176,7 @@ namespace LS.DAL_SQL
         public TransitInfo UpdateForget(string User, string ForgetKey)
         {
             return SqlHelper.Run("LSStaffDAO.cs UpdateForget", "UPDATE ls_staff SET \"重设密码\" = @p1 WHERE \"人员编号\" = @p0",
-                User, ForgetKey + "|" + DateTime.Now.ToString(new Mg().Cu()));
+                User, ForgetKey + "|" + DateTime.Now.ToString(CultureInfo.CurrentCulture));
         }
 
         /// <summary>

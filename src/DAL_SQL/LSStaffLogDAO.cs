@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using LS.DAL;
 using LS.Model;
 
@@ -47,7 +48,7 @@ namespace LS.DAL_SQL
                 var time = SqlHelper.Scalar("SELECT \"登录时间\" FROM ls_stafflog WHERE \"人员编号\" = @p0 AND \"密码验证\" = '禁用' " +
                     "AND id > ifnull((SELECT max(id) FROM ls_stafflog WHERE \"人员编号\" = @p0 AND \"密码验证\" IN ('正确', '状态重置为正常')), 0) " +
                     "ORDER BY id DESC LIMIT 1", StaffId);
-                return time == null ? DateTime.MaxValue : DateTime.Parse(time.ToString(), new Mg().Cu());
+                return time == null ? DateTime.MaxValue : DateTime.Parse(time.ToString(), CultureInfo.CurrentCulture);
             });
         }
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Linq;
 using System.Data;
 using LS.Model;
 using LS.DAL_SQL;

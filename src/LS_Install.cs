@@ -34,7 +34,6 @@ namespace GARTATRO.BLL
                 // runs before the create so the create does not run against an existing table.
                 if (trinfo.rowsnum > 0)
                 {
-                    trinfo = null;
                     trinfo = this.installDAO.delTable(tableName);
                     // If the drop fails, the create is not attempted and the old table stays as it
                     // was.
@@ -43,7 +42,6 @@ namespace GARTATRO.BLL
                         return trinfo;
                     }
                 }
-                trinfo = null;
                 trinfo = this.installDAO.createTable_information();
                 // Default rows are inserted only after the create succeeds. If the insert then
                 // fails, the new table stays empty and the insert's result is returned.
@@ -53,7 +51,6 @@ namespace GARTATRO.BLL
                 }
                 else
                 {
-                    trinfo = null;
                     trinfo = this.installDAO.ins_information();
                     return trinfo;
                 }
@@ -76,14 +73,12 @@ namespace GARTATRO.BLL
             {
                 if (trinfo.rowsnum > 0)
                 {
-                    trinfo = null;
                     trinfo = this.installDAO.delTable(tableName);
                     if (trinfo.nException > 0)
                     {
                         return trinfo;
                     }
                 }
-                trinfo = null;
                 trinfo = this.installDAO.createTable_notice();
                 return trinfo;
             }
@@ -106,14 +101,12 @@ namespace GARTATRO.BLL
             {
                 if (trinfo.rowsnum > 0)
                 {
-                    trinfo = null;
                     trinfo = this.installDAO.delTable(tableName);
                     if (trinfo.nException > 0)
                     {
                         return trinfo;
                     }
                 }
-                trinfo = null;
                 trinfo = this.installDAO.createTable_guestbook();
                 return trinfo;
             }
@@ -136,14 +129,12 @@ namespace GARTATRO.BLL
             {
                 if (trinfo.rowsnum > 0)
                 {
-                    trinfo = null;
                     trinfo = this.installDAO.delTable(tableName);
                     if (trinfo.nException > 0)
                     {
                         return trinfo;
                     }
                 }
-                trinfo = null;
                 trinfo = this.installDAO.createTable_staff();
                 return trinfo;
             }
@@ -167,14 +158,12 @@ namespace GARTATRO.BLL
             {
                 if (trinfo.rowsnum > 0)
                 {
-                    trinfo = null;
                     trinfo = this.installDAO.delTable(tableName);
                     if (trinfo.nException > 0)
                     {
                         return trinfo;
                     }
                 }
-                trinfo = null;
                 trinfo = this.installDAO.createTable_managers();
                 if (trinfo.nException > 0)
                 {
@@ -182,7 +171,6 @@ namespace GARTATRO.BLL
                 }
                 else
                 {
-                    trinfo = null;
                     trinfo = this.installDAO.ins_managers(strPassword);
                     return trinfo;
                 }
@@ -206,14 +194,12 @@ namespace GARTATRO.BLL
             {
                 if (trinfo.rowsnum > 0)
                 {
-                    trinfo = null;
                     trinfo = this.installDAO.delTable(tableName);
                     if (trinfo.nException > 0)
                     {
                         return trinfo;
                     }
                 }
-                trinfo = null;
                 trinfo = this.installDAO.createTable_managerrank();
                 if (trinfo.nException > 0)
                 {
@@ -221,7 +207,6 @@ namespace GARTATRO.BLL
                 }
                 else
                 {
-                    trinfo = null;
                     trinfo = this.installDAO.ins_managerrank();
                     return trinfo;
                 }
@@ -245,14 +230,12 @@ namespace GARTATRO.BLL
             {
                 if (trinfo.rowsnum > 0)
                 {
-                    trinfo = null;
                     trinfo = this.installDAO.delTable(tableName);
                     if (trinfo.nException > 0)
                     {
                         return trinfo;
                     }
                 }
-                trinfo = null;
                 trinfo = this.installDAO.createTable_department();
                 if (trinfo.nException > 0)
                 {
@@ -260,7 +243,6 @@ namespace GARTATRO.BLL
                 }
                 else
                 {
-                    trinfo = null;
                     trinfo = this.installDAO.ins_department();
                     return trinfo;
                 }
@@ -284,14 +266,12 @@ namespace GARTATRO.BLL
             {
                 if (trinfo.rowsnum > 0)
                 {
-                    trinfo = null;
                     trinfo = this.installDAO.delTable(tableName);
                     if (trinfo.nException > 0)
                     {
                         return trinfo;
                     }
                 }
-                trinfo = null;
                 trinfo = this.installDAO.createTable_post();
                 if (trinfo.nException > 0)
                 {
@@ -299,7 +279,6 @@ namespace GARTATRO.BLL
                 }
                 else
                 {
-                    trinfo = null;
                     trinfo = this.installDAO.ins_post();
                     return trinfo;
                 }
@@ -324,14 +303,12 @@ namespace GARTATRO.BLL
             {
                 if (trinfo.rowsnum > 0)
                 {
-                    trinfo = null;
                     trinfo = this.installDAO.delTable(tableName);
                     if (trinfo.nException > 0)
                     {
                         return trinfo;
                     }
                 }
-                trinfo = null;
                 trinfo = this.installDAO.createTable_permission();
                 return trinfo;
             }
@@ -354,14 +331,12 @@ namespace GARTATRO.BLL
             {
                 if (trinfo.rowsnum > 0)
                 {
-                    trinfo = null;
                     trinfo = this.installDAO.delTable(tableName);
                     if (trinfo.nException > 0)
                     {
                         return trinfo;
                     }
                 }
-                trinfo = null;
                 trinfo = this.installDAO.createTable_stafflog();
                 return trinfo;
             }
@@ -383,14 +358,12 @@ namespace GARTATRO.BLL
             {
                 if (trinfo.rowsnum > 0)
                 {
-                    trinfo = null;
                     trinfo = this.installDAO.delTable(tableName);
                     if (trinfo.nException > 0)
                     {
                         return trinfo;
                     }
                 }
-                trinfo = null;
                 trinfo = this.installDAO.createTable_managerlog();
                 return trinfo;
             }
@@ -412,14 +385,12 @@ namespace GARTATRO.BLL
             {
                 if (trinfo.rowsnum > 0)
                 {
-                    trinfo = null;
                     trinfo = this.installDAO.delTable(tableName);
                     if (trinfo.nException > 0)
                     {
                         return trinfo;
                     }
                 }
-                trinfo = null;
                 trinfo = this.installDAO.createTable_exception();
                 return trinfo;
             }
@@ -442,14 +413,12 @@ namespace GARTATRO.BLL
             {
                 if (trinfo.rowsnum > 0)
                 {
-                    trinfo = null;
                     trinfo = this.installDAO.delTable(tableName);
                     if (trinfo.nException > 0)
                     {
                         return trinfo;
                     }
                 }
-                trinfo = null;
                 trinfo = this.installDAO.createTable_email();
                 if (trinfo.nException > 0)
                 {
@@ -457,7 +426,6 @@ namespace GARTATRO.BLL
                 }
                 else
                 {
-                    trinfo = null;
                     trinfo = this.installDAO.ins_email();
                     return trinfo;
                 }
@@ -481,14 +449,12 @@ namespace GARTATRO.BLL
             {
                 if (trinfo.rowsnum > 0)
                 {
-                    trinfo = null;
                     trinfo = this.installDAO.delTable(tableName);
                     if (trinfo.nException > 0)
                     {
                         return trinfo;
                     }
                 }
-                trinfo = null;
                 trinfo = this.installDAO.createTable_sms();
                 if (trinfo.nException > 0)
                 {
@@ -496,7 +462,6 @@ namespace GARTATRO.BLL
                 }
                 else
                 {
-                    trinfo = null;
                     trinfo = this.installDAO.ins_sms();
                     return trinfo;
                 }
@@ -517,7 +482,6 @@ namespace GARTATRO.BLL
             }
             else
             {
-                trinfo = null;
                 trinfo = createTable_information();
                 if (trinfo.nException > 0)
                 {
@@ -528,7 +492,6 @@ namespace GARTATRO.BLL
                 }
                 else
                 {
-                    trinfo = null;
                     trinfo = createTable_notice();
                     if (trinfo.nException > 0)
                     {
@@ -536,7 +499,6 @@ namespace GARTATRO.BLL
                     }
                     else
                     {
-                        trinfo = null;
                         trinfo = createTable_guestbook();
                         if (trinfo.nException > 0)
                         {
@@ -544,7 +506,6 @@ namespace GARTATRO.BLL
                         }
                         else
                         {
-                            trinfo = null;
                             trinfo = createTable_staff();
                             if (trinfo.nException > 0)
                             {
@@ -552,7 +513,6 @@ namespace GARTATRO.BLL
                             }
                             else
                             {
-                                trinfo = null;
                                 trinfo = createTable_managers(strPassword);
                                 if (trinfo.nException > 0)
                                 {
@@ -560,7 +520,6 @@ namespace GARTATRO.BLL
                                 }
                                 else
                                 {
-                                    trinfo = null;
                                     trinfo = createTable_managerrank();
                                     if (trinfo.nException > 0)
                                     {
@@ -568,7 +527,6 @@ namespace GARTATRO.BLL
                                     }
                                     else
                                     {
-                                        trinfo = null;
                                         trinfo = createTable_department();
                                         if (trinfo.nException > 0)
                                         {
@@ -576,7 +534,6 @@ namespace GARTATRO.BLL
                                         }
                                         else
                                         {
-                                            trinfo = null;
                                             trinfo = createTable_post();
                                             if (trinfo.nException > 0)
                                             {
@@ -584,7 +541,6 @@ namespace GARTATRO.BLL
                                             }
                                             else
                                             {
-                                                trinfo = null;
                                                 trinfo = createTable_permission();
                                                 if (trinfo.nException > 0)
                                                 {
@@ -592,7 +548,6 @@ namespace GARTATRO.BLL
                                                 }
                                                 else
                                                 {
-                                                    trinfo = null;
                                                     trinfo = createTable_stafflog();
                                                     if (trinfo.nException > 0)
                                                     {
@@ -600,7 +555,6 @@ namespace GARTATRO.BLL
                                                     }
                                                     else
                                                     {
-                                                        trinfo = null;
                                                         trinfo = createTable_email();
                                                         if (trinfo.nException > 0)
                                                         {
@@ -608,7 +562,6 @@ namespace GARTATRO.BLL
                                                         }
                                                         else
                                                         {
-                                                            trinfo = null;
                                                             trinfo = createTable_sms();
                                                             if (trinfo.nException > 0)
                                                             {
@@ -616,7 +569,6 @@ namespace GARTATRO.BLL
                                                             }
                                                             else
                                                             {
-                                                                trinfo = null;
                                                                 // This is the last step, and its result is returned
                                                                 // as is, whether it succeeded or failed.
                                                                 trinfo = createTable_managerlog();

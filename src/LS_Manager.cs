@@ -187,7 +187,6 @@ namespace GARTATRO.BLL
             }
             else
             {
-                trinfo = null;
                 // The manager log state for this login is updated first. If that fails, the
                 // manager row is left unchanged.
                 trinfo = managerlogDAO.updateManagerlogzhuantai(strLoginName);
@@ -197,7 +196,6 @@ namespace GARTATRO.BLL
                 }
                 else
                 {
-                    trinfo = null;
                     trinfo = this.managerDAO.updatemanager(nid, strLoginName, strManagerName, strManagerId, strRank, strZhuangtai);
                     return trinfo;
                 }
@@ -312,7 +310,6 @@ namespace GARTATRO.BLL
                         maxlog = Convert.ToInt32(dsinfo.ds.Tables[0].Rows[0]["managerlognum"].ToString());
                     }
                 }
-                dsinfo = null;
                 dsinfo = this.managerlogDAO.selectmanagerlog_ManagerLoginName(strManagerLoginName);
                 if (dsinfo.nException > 0)
                 {

@@ -198,7 +198,6 @@ namespace GARTATRO.BLL
                 {
                     return dempt;
                 }
-                dempt = null;
             }
 
             dsinfo = permissionDAO.selectXiangmu(strPost);

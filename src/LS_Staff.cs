@@ -155,8 +155,6 @@ namespace GARTATRO.BLL
                 return trinfo;
             }
 
-            trinfo = null;
-
             //修改
             trinfo = staffDAO.updatestaff(nid, strLoginName, strTel, strEmail);
             return trinfo;
@@ -188,8 +186,6 @@ namespace GARTATRO.BLL
                 return trinfo;
             }
 
-            trinfo = null;
-
             //状态。如果状态是正常，重置登陆日志
             if (strZhuangtai == "正常")
             {
@@ -199,8 +195,6 @@ namespace GARTATRO.BLL
                 {
                     return trinfo;
                 }
-
-                trinfo = null;
             }
 
             //修改
@@ -400,8 +394,6 @@ namespace GARTATRO.BLL
                 }
                 DataSet ds = informationdatasetinfo.ds;
 
-                informationdatasetinfo = null;
-
                 //获取系统登录参数
                 int nlogerrnum = Convert.ToInt32(ds.Tables[0].Rows[0]["logerrnum"].ToString());     //登录次数                
                 #endregion
@@ -481,7 +473,6 @@ namespace GARTATRO.BLL
                     nstafflognum = Convert.ToInt32(dsinfo.ds.Tables[0].Rows[0]["stafflognum"].ToString());
                 }
             }
-            dsinfo = null;
 
             //获取单位员工单位的登陆日志信息
             dsinfo = stafflogDAO.selectstafflog_Login(strLoginId);

@@ -55,8 +55,7 @@ namespace GARTATRO.BLL
 
         public datasetinfo selectdepartment()
         {
-            datasetinfo dataset = departDAO.selectdepartment();
-            return dataset;
+            return departDAO.selectdepartment();
         }
 
         //岗位
@@ -95,8 +94,7 @@ namespace GARTATRO.BLL
 
         public datasetinfo selectpost()
         {
-            datasetinfo dataset = postDAOs.selectpost();
-            return dataset;
+            return postDAOs.selectpost();
         }
 
         //常用人员批量导入

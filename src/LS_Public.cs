@@ -48,20 +48,17 @@ namespace GARTATRO.BLL
 
         public string Encryplsstring(string str)
         {
-            string strStaffpwd = configstringDAO.Encryplssting(str);
-            return strStaffpwd;
+            return configstringDAO.Encryplssting(str);
         }
 
         public string Encryppassting(string str)
         {
-            string strStaffpwd = configstringDAO.Encryppassting(str);
-            return strStaffpwd;
+            return configstringDAO.Encryppassting(str);
         }
 
         public byte[] Decryppasbyte()
         {
-            byte[] encryKey = configstringDAO.Decryppassting();
-            return encryKey;
+            return configstringDAO.Decryppassting();
         }
 
         //判断上传的文件是不是在内定的后缀，如果是返回true；如果不是，返回false

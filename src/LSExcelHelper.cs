@@ -103,9 +103,9 @@ namespace GARTATRO.BLL
                 trinfo.RowsCount = j;
                 return trinfo;
             }
-            catch (Exception az)
+            catch (Exception ex)
             {
-                exlog.InsException("LS_Excelhelper.cs DataTableToExcel", az.Message);
+                exlog.InsException("LS_Excelhelper.cs DataTableToExcel", ex.Message);
                 // Failure is signalled by an empty, non-null StrException, so callers must test
                 // for null rather than for empty.
                 trinfo.StrException = "";
@@ -208,9 +208,9 @@ namespace GARTATRO.BLL
                 dsinfo.Ds = ds;
                 return dsinfo;
             }
-            catch (Exception az)
+            catch (Exception ex)
             {
-                exlog.InsException("LS_Excelhelper.cs ExcelToDataTable", az.Message);
+                exlog.InsException("LS_Excelhelper.cs ExcelToDataTable", ex.Message);
                 dsinfo.StrException = "";
                 return dsinfo;
             }

@@ -448,7 +448,7 @@ namespace GARTATRO.BLL
                 var State = dsinfo.Ds.Tables[0].Rows[0]["帐号状态"].ToString().Trim();
                 var Psd = dsinfo.Ds.Tables[0].Rows[0]["密码"].ToString().Trim();
                 var StaffName = dsinfo.Ds.Tables[0].Rows[0]["姓名"].ToString().Trim();
-                var T = dsinfo.Ds.Tables[0].Rows[0]["权限"].ToString().Trim();
+                var Permission = dsinfo.Ds.Tables[0].Rows[0]["权限"].ToString().Trim();
                 var department = dsinfo.Ds.Tables[0].Rows[0]["所属机构"].ToString().Trim();
                 State = GetState(StaffId, State); //获取员工状态及处理
                 //密码比较：Psd 是存下的加盐散列
@@ -460,7 +460,7 @@ namespace GARTATRO.BLL
                         rel[0] = "0";
                         rel[1] = StaffId;
                         rel[2] = StaffName;
-                        rel[3] = T;
+                        rel[3] = Permission;
                         rel[4] = department;
                     }
 

@@ -21,10 +21,10 @@ namespace GARTATRO.BLL
         /// <returns></returns>
         public DataSetInfo UploadFileXls(string FileName)
         {
-            using (var hh = new LSExcelHelper(FileName))
+            using (var excelHelper = new LSExcelHelper(FileName))
             {
                 //使用第一行的列名(所有列都为string类型)
-                dsinfo = hh.ExcelToDataTable(true);
+                dsinfo = excelHelper.ExcelToDataTable(true);
             }
 
             if (dsinfo.StrException != null) return dsinfo;
@@ -41,9 +41,9 @@ namespace GARTATRO.BLL
         /// <returns></returns>
         public TransitInfo WriteExcel(DataSet Ds, string FilePath)
         {
-            using (var hh = new LSExcelHelper(FilePath))
+            using (var excelHelper = new LSExcelHelper(FilePath))
             {
-                trinfo = hh.DataTableToExcel(Ds.Tables[0], "sheet1", true);
+                trinfo = excelHelper.DataTableToExcel(Ds.Tables[0], "sheet1", true);
             }
 
             return trinfo;

@@ -51,7 +51,7 @@ namespace GARTATRO.BLL
                         minfo.nException = tinfo.nException;
                         return minfo;
                     }
-                    int strr = -1;
+                    int nresult = -1;
                     // The lockout limit is checked before the attempt is logged. Once the limit is
                     // reached, the current attempt is not logged.
                     if (tinfo.errnum < maxtestnum)
@@ -62,18 +62,18 @@ namespace GARTATRO.BLL
                                 // The time is stored as text in the current culture's format. A
                                 // log-write result greater than 0 is treated as a failure code and
                                 // ends the sign-in.
-                                strr = managerlogDAO.insls_managerlog(UserName, System.DateTime.Now.ToString(), requesthost, "正确");
-                                if (strr > 0)
+                                nresult = managerlogDAO.insls_managerlog(UserName, System.DateTime.Now.ToString(), requesthost, "正确");
+                                if (nresult > 0)
                                 {
-                                    minfo.nException = strr;
+                                    minfo.nException = nresult;
                                     return minfo;
                                 }
                                 break;
                             case 2:
-                                strr = managerlogDAO.insls_managerlog(UserName, System.DateTime.Now.ToString(), requesthost, "错误");
-                                if (strr > 0)
+                                nresult = managerlogDAO.insls_managerlog(UserName, System.DateTime.Now.ToString(), requesthost, "错误");
+                                if (nresult > 0)
                                 {
-                                    minfo.nException = strr;
+                                    minfo.nException = nresult;
                                     return minfo;
                                 }
                                 // This gives the tries left after this failure. For example, with
@@ -86,10 +86,10 @@ namespace GARTATRO.BLL
                     {
                         // This call runs whenever the limit is reached, even if the password was
                         // correct.
-                        strr = managerDAO.updatezhuangtai(UserName);
-                        if (strr > 0)
+                        nresult = managerDAO.updatezhuangtai(UserName);
+                        if (nresult > 0)
                         {
-                            minfo.nException = strr;
+                            minfo.nException = nresult;
                             return minfo;
                         }
                         // errormessage 3 replaces errormessage 0, so a correct password is still

@@ -36,18 +36,18 @@ namespace GARTATRO.BLL
             for (int i = 0; i < dempt.ds.Tables[0].Rows.Count; i++)
             {
                 //设置标志，确认对方数据集中是不是存在本节数据，j从0开始
-                bool isnocorrespond = false;
+                bool iscorrespond = false;
                 for (int j = 0; j < dtempt.ds.Tables[0].Rows.Count; j++)
                 {
                     if (dempt.ds.Tables[0].Rows[i][0].ToString() == dtempt.ds.Tables[0].Rows[j][0].ToString())
                     {
-                        isnocorrespond = true;
+                        iscorrespond = true;
                         break;
                     }
                 }
 
                 //如果在权限列表中没有找到相应的部门，需增加
-                if (!isnocorrespond)
+                if (!iscorrespond)
                 {
                     trinfo = permissionDAO.insDepartment(dempt.ds.Tables[0].Rows[i][0].ToString());
                     //捕获错误
@@ -62,17 +62,17 @@ namespace GARTATRO.BLL
             for (int i = 0; i < dtempt.ds.Tables[0].Rows.Count; i++)
             {
                 //设置标志，确认对方数据集中是不是存在本节数据，j从0开始
-                bool isnocorrespond = false;
+                bool iscorrespond = false;
                 for (int j = 0; j < dempt.ds.Tables[0].Rows.Count; j++)
                 {
                     if (dtempt.ds.Tables[0].Rows[i][0].ToString() == dempt.ds.Tables[0].Rows[j][0].ToString())
                     {
-                        isnocorrespond = true;
+                        iscorrespond = true;
                         break;
                     }
                 }
                 //如果在部门表中没有找到相应的部门，需删除
-                if (!isnocorrespond)
+                if (!iscorrespond)
                 {
                     trinfo = permissionDAO.delDepartment(dtempt.ds.Tables[0].Rows[i][0].ToString());
                     //捕获错误
@@ -93,18 +93,18 @@ namespace GARTATRO.BLL
                 if (dempt.ds.Tables[0].Rows[i][0].ToString() != "员工")     //职位表中非员工时，才考虑，因为是初始值
                 {
                     //设置标志，确认对方数据集中是不是存在本节数据，j从0开始
-                    bool isnocorrespond = false;
+                    bool iscorrespond = false;
                     for (int j = 0; j < dtempt.ds.Tables[0].Rows.Count; j++)
                     {
                         if (dempt.ds.Tables[0].Rows[i][0].ToString() == dtempt.ds.Tables[0].Rows[j][0].ToString())
                         {
-                            isnocorrespond = true;
+                            iscorrespond = true;
                             break;
                         }
                     }
 
                     //如果在权限列表中没有找到相应的职位，需增加
-                    if (!isnocorrespond)
+                    if (!iscorrespond)
                     {
                         trinfo = permissionDAO.insPost(dempt.ds.Tables[0].Rows[i][0].ToString());
                         //捕获错误
@@ -122,18 +122,18 @@ namespace GARTATRO.BLL
                 if (dtempt.ds.Tables[0].Rows[i][0].ToString() != "员工")     //职位表中非“员工”时，才考虑，因为是初始值
                 {
                     //设置标志，确认对方数据集中是不是存在本节数据，j从0开始
-                    bool isnocorrespond = false;
+                    bool iscorrespond = false;
                     for (int j = 0; j < dempt.ds.Tables[0].Rows.Count; j++)
                     {
                         if (dtempt.ds.Tables[0].Rows[i][0].ToString() == dempt.ds.Tables[0].Rows[j][0].ToString())
                         {
-                            isnocorrespond = true;
+                            iscorrespond = true;
                             break;
                         }
                     }
 
                     //如果在职位表中没有找到相应的职位，需删除
-                    if (!isnocorrespond)
+                    if (!iscorrespond)
                     {
                         trinfo = permissionDAO.delPost(dtempt.ds.Tables[0].Rows[i][0].ToString());
                         //捕获错误

@@ -13,7 +13,7 @@ namespace GARTATRO.BLL
     /// </summary>
     public class LS_xls
     {
-        private GARTATRO.DAL_SQL.ls_xls xlsBLL = new GARTATRO.DAL_SQL.ls_xls();
+        private GARTATRO.DAL_SQL.ls_xls xlsDAO = new GARTATRO.DAL_SQL.ls_xls();
 
         /// <summary>
         /// 上传excel生成dataset
@@ -25,7 +25,7 @@ namespace GARTATRO.BLL
         {
             // type "1" selects the 院 layout and any other value selects 软件. The parsing itself is
             // done by the data layer.
-            datasetinfo dsinfo = xlsBLL.uploadfile_xls(FileName, type);
+            datasetinfo dsinfo = xlsDAO.uploadfile_xls(FileName, type);
             return dsinfo;
         }
 
@@ -46,7 +46,7 @@ namespace GARTATRO.BLL
                 File.Delete(filePath);
             }
 
-            transitinfo trinfo = xlsBLL.Write_xls(ds, filePath);
+            transitinfo trinfo = xlsDAO.Write_xls(ds, filePath);
             return trinfo;
 
 
@@ -77,7 +77,7 @@ namespace GARTATRO.BLL
 
             // The DataSet passed in is altered in place, so the caller sees the row deletions
             // after the call returns.
-            transitinfo trinfo = xlsBLL.Write_xls_wage(ds, filePath);
+            transitinfo trinfo = xlsDAO.Write_xls_wage(ds, filePath);
             return trinfo;
         }
 
@@ -96,7 +96,7 @@ namespace GARTATRO.BLL
 
             // Unlike the other exports, this one returns no transitinfo, so the caller gets no
             // status back from the data layer.
-            xlsBLL.Write_xls_wageexample(ds, filePath, strDepartment);
+            xlsDAO.Write_xls_wageexample(ds, filePath, strDepartment);
 
         }
 
@@ -121,7 +121,7 @@ namespace GARTATRO.BLL
                 ds.Tables[0].Rows[ds.Tables[0].Rows.Count - 1].Delete();
             }
 
-            transitinfo trinfo = xlsBLL.Write_xls_wagesum(ds, filePath);
+            transitinfo trinfo = xlsDAO.Write_xls_wagesum(ds, filePath);
             return trinfo;
         }
 

@@ -118,7 +118,7 @@ namespace GARTATRO.BLL
             // and the exception detail is dropped.
             try
             {
-                using var smtpClient = new SmtpClient //邮件的发送Stmp设置
+                using var smtpClient = new SmtpClient //邮件的发送Smtp设置
                 {
                     DeliveryMethod = SmtpDeliveryMethod.Network, //指定电子邮件发送方式
                     EnableSsl = true, //指定SMTP服务器是否使用安全套接字层 (SSL) 加密连接
@@ -180,7 +180,7 @@ namespace GARTATRO.BLL
             }
             try
             {
-                using var smtpClient = new SmtpClient //邮件的发送Stmp设置
+                using var smtpClient = new SmtpClient //邮件的发送Smtp设置
                 {
                     DeliveryMethod = SmtpDeliveryMethod.Network, //指定电子邮件发送方式
                     EnableSsl = true, //指定SMTP服务器是否使用安全套接字层 (SSL) 加密连接

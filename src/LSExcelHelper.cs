@@ -217,7 +217,7 @@ namespace GARTATRO.BLL
         }
         #endregion
 
-        //实现Idispose接口
+        //实现IDisposable接口
         //释放资源
         #region 释放占用的资源
         /// <summary>
